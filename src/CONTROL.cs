@@ -1,0 +1,7 @@
+public enum CONTROL
+{
+	BUTTON,
+	INVERSE_TILT,
+	INDEPENDENT,
+	ACCELERO
+}

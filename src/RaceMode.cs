@@ -1,0 +1,5 @@
+public enum RaceMode
+{
+	SinglePlayer,
+	Multiplayer
+}
