@@ -36,6 +36,40 @@ public class DisplayCountry : MonoBehaviour
 		inputfieldStyle = Resources.Load( ScreenCtrl.instance.ResourcePath + inputfieldStyle.name, typeof(SingleGUIStyle) ) as SingleGUIStyle;
 	}
 
+	void Update()
+	{
+		if( countryDetection.done )
+			loadingIndicator.Hide();
+
+		// The typed text is taken once the keyboard is closed.
+		if( keyboard != null && keyboard.done )
+		{
+			inputCC = keyboard.text;
+			keyboard = null;
+			ProcessManualInput();
+		}
+	}
+
+	void OnGUI()
+	{
+		GUI.matrix = ScreenCtrl.instance.matrix;
+
+		if( inputManually )
+			GUI.DrawTexture( ScreenCtrl.instance.FullScreenRect(), vignette );
+
+		Rect flagRect = ScreenCtrl.instance.ScaledRectTopLeft( offset.x, offset.y, countryDetection.flagDimensions.x, countryDetection.flagDimensions.y );
+		if( countryDetection.flagTexture != null )
+			GUI.DrawTexture( flagRect, countryDetection.flagTexture );
+		GUI.Label( ScreenCtrl.instance.ScaledRectTopLeft( 2f * offset.x + countryDetection.flagDimensions.x, offset.y, 300f, countryDetection.flagDimensions.y ), countryDetection.countryName != string.Empty ? countryDetection.countryName : countryDetection.statusMessage, labelStyle.style );
+
+		// Tapping the flag opens the keyboard to type a country code.
+		if( GUI.Button( flagRect, string.Empty, inputfieldStyle.style ) )
+		{
+			keyboard = TouchScreenKeyboard.Open( inputCC );
+			inputManually = true;
+		}
+	}
+
 	// ======================================================================
 	
 	private void ProcessManualInput()
