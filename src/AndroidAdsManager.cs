@@ -52,13 +52,14 @@ public class AndroidAdsManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Starts loading both interstitials so they are ready before the first Show call. The rewarded
-	/// video is set up separately through InitRewardedVideo.
+	/// Starts loading both interstitials and the rewarded video so they are ready before the first
+	/// Show call.
 	/// </summary>
 	public void InitAdmob(){
 		InitInterstitial ();
 		InitVideoInterstitial ();
 		Debug.Log("INIT INTERSTITIAL & REWARDED ADMOB");
+		InitRewardedVideo ();
 	}
 
 	/// <summary>

@@ -153,6 +153,8 @@ public class AndroidGameCenterManager : MonoBehaviour
 	
 	void OnPlayerConnected() {
 		Debug.Log("Player Connected! : " + GooglePlayManager.Instance.player.name + "("+GooglePlayManager.Instance.currentAccount+")");
+		GooglePlayManager.ActionAchievementsLoaded += OnAchievementsLoaded;
+		Singleton<GooglePlayManager>.Instance.LoadAchievements();
 	}
 	
 	void OnAchievementUpdated(GP_AchievementResult result) {
@@ -275,7 +277,7 @@ public class AndroidGameCenterManager : MonoBehaviour
 	}
 
 	void OnAchievementsLoaded(GooglePlayResult result) {
-		GooglePlayManager.ActionAchievementsLoaded -= OnAchievmnetsLoadedInfoListner;
+		GooglePlayManager.ActionAchievementsLoaded -= OnAchievementsLoaded;
 		if(result.IsSucceeded) {
 			foreach(GPAchievement ach in Singleton<GooglePlayManager>.Instance.Achievements){
 				Debug.Log (ach.Id);

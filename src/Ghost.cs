@@ -22,7 +22,7 @@ public class Ghost : MonoBehaviour {
 		public List<float> time = new List<float>();
 	}
 	private GhostingData ghostingData = new GhostingData();
-	public static GhostingData[] ghostingDataBuffer;
+	public static GhostingData[] ghostingDataBuffer = new GhostingData[16];
 	private GhostingData loadedGhostingData = new GhostingData();
 	private int sampling = 12;
 	private float timeSampling = 0.1f;

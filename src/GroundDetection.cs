@@ -23,7 +23,7 @@ public class GroundDetection:MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{	
-
+		Create(transform.root.gameObject);
 	
 	}
 
@@ -34,11 +34,21 @@ public class GroundDetection:MonoBehaviour
 
 	void FixedUpdate()
 	{
+		DetectTerrain();
 	}
 
 
 	public static bool IsAllWheelOnTerrain(GameObject parentGo)
 	{
+		List<GroundDetection> detectorList;
+		if(groundDetectorDictionary.TryGetValue(parentGo, out detectorList))
+		{
+			foreach(GroundDetection detector in detectorList)
+			{
+				if(!detector.isOnTerrain)
+					return false;
+			}
+		}
 		return true;
 	}
 

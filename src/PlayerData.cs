@@ -50,6 +50,7 @@ public class PlayerData : MonoBehaviour
 		data.coins = coins;
 		data.facebookLike = facebookLike;
 		data.twitterFollow = twitterFollow;
+		data.adRemoved = adRemoved;
 		data.upgradeLevel = upgradeLevel;
 		for(int x = 0; x < 45;x++){
 			if(unlockedVehicle[x]){
@@ -101,7 +102,7 @@ public class PlayerData : MonoBehaviour
 		UpdateHighscoreLevel(data.highscoreLevel);		
 		for(int x = 1; x < 16; x++){
 			unlockedLevel[x] = false;
-			PlayerPrefs.SetInt("Unlocked Level" + x, 0);
+			PlayerPrefs.SetInt("LevelUnlocked" + x, 0);
 		}
 		UpdateUnlockedLevel(data.unlockedLevel);
 
@@ -330,7 +331,7 @@ public class PlayerData : MonoBehaviour
 		for(int x = 0; x < boolArray.Length; x++){
 			Debug.Log("Level " + x + " Unlocked : " + boolArray[x]);
 			if(boolArray[x]){
-				PlayerPrefs.SetInt("unlockedCharacter" + x, 1);
+				PlayerPrefs.SetInt("CharacterUnlocked" + x, 1);
 			}
 		}
 	}
@@ -339,7 +340,7 @@ public class PlayerData : MonoBehaviour
 		newData.CopyTo(currentEnemy,0);		
 		for(int x = 0; x < newData.Length; x++){
 			if(newData[x] >= 0){
-				PlayerPrefs.SetInt("currentEnemy" + x, newData[x]);
+				PlayerPrefs.SetInt("GhostEnemy" + x, newData[x]);
 			}
 		}
 	}
@@ -347,7 +348,7 @@ public class PlayerData : MonoBehaviour
 		intArray.CopyTo(currentEnemy,0);			
 		for(int x = 0; x < intArray.Length; x++){
 			if(intArray[x] >= 0){
-				PlayerPrefs.SetInt("currentEnemy" + x, intArray[x]);				
+				PlayerPrefs.SetInt("GhostEnemy" + x, intArray[x]);				
 			}
 		}
 	}
@@ -356,7 +357,7 @@ public class PlayerData : MonoBehaviour
 		newData.CopyTo(currentGhost,0);		
 		for(int x = 0; x < newData.Length; x++){
 			if(newData[x] >= 0){
-				PlayerPrefs.SetInt("currentGhost" + x, newData[x]);
+				PlayerPrefs.SetInt("VehicleGhost" + x, newData[x]);
 			}
 		}
 	}
@@ -364,7 +365,7 @@ public class PlayerData : MonoBehaviour
 		intArray.CopyTo(currentGhost,0);			
 		for(int x = 0; x < intArray.Length; x++){
 			if(intArray[x] >= 0){
-				PlayerPrefs.SetInt("currentGhost" + x, intArray[x]);				
+				PlayerPrefs.SetInt("VehicleGhost" + x, intArray[x]);				
 			}
 		}
 	}
@@ -419,6 +420,6 @@ public class PlayerData : MonoBehaviour
 		}
 	}
 	public static void SavePlayerGhost(int levelIndex, byte[] ghostBytes){
-		
+		ghostData[levelIndex] = ghostBytes;
 	}
 }

@@ -61,6 +61,8 @@ public class SplashScreen : MonoBehaviour
 		}
 	}
 	void LoadAd(){		
+		AndroidAdsManager.instance.RequestBanner();
+		AndroidAdsManager.instance.InitAdmob();
 	}
 	void Update(){
 		if(Input.GetMouseButtonDown(0)){
