@@ -66,6 +66,10 @@ public class GuiHideController : MonoBehaviour
 					// We already want to invoke the after method when we are waiting for the hide
 					// animation, or directly when we are hiding instantly
 					isWaitingToInvokeMethod = true;
+					if(hideType == eHideType.INSTANT)
+					{
+						InvokeAfter();
+					}
 					
 					hidingTime = 0;
 				}
