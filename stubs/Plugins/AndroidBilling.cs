@@ -1,5 +1,5 @@
 // Stand-in for the Android in-app billing plug-in. It answers unpaid: Connect sets up billing
-// successfully, every Purchase fails (no payment is taken, nothing is bought).
+// successfully, and no payment is taken and nothing is bought here.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -28,7 +28,6 @@ public class AndroidInAppPurchaseManager
 	}
 
 	public static event Action<BillingResult> ActionBillingSetupFinished;
-	public static event Action<BillingResult> ActionProductPurchased;
 
 	public readonly List<string> Products = new List<string>();
 	public bool IsConnected { get; private set; }
@@ -43,11 +42,5 @@ public class AndroidInAppPurchaseManager
 		IsConnected = true;
 		Debug.Log("[Billing stand-in] billing set up, " + Products.Count + " products");
 		ActionBillingSetupFinished?.Invoke(new BillingResult(true, "Billing set up"));
-	}
-
-	public void Purchase(string productId)
-	{
-		Debug.Log("[Billing stand-in] purchase of " + productId + " fails: no payment is taken");
-		ActionProductPurchased?.Invoke(new BillingResult(false, "Purchase failed: the billing stand-in takes no payment", productId));
 	}
 }

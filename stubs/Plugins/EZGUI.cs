@@ -72,7 +72,7 @@ public class SpriteText : SpriteRoot
 
 public struct POINTER_INFO
 {
-	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, MOVE, RELEASE_OFF }
+	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, RELEASE_OFF }
 
 	public INPUT_EVENT evt;
 }
@@ -81,7 +81,7 @@ public delegate void EZInputDelegate(ref POINTER_INFO ptr);
 
 public class UIButton : SpriteRoot
 {
-	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
+	public enum CONTROL_STATE { NORMAL, ACTIVE, DISABLED }
 
 	CONTROL_STATE m_state = CONTROL_STATE.NORMAL;
 	EZInputDelegate inputDelegates;
@@ -115,14 +115,6 @@ public class UIButton : SpriteRoot
 
 public class UIStateToggleBtn : SpriteRoot
 {
-	public int stateNum;
-
-	public int StateNum { get { return stateNum; } }
-
-	public void SetToggleState(int s)
-	{
-		stateNum = s;
-	}
 }
 
 public class UISlider : SpriteRoot
@@ -138,11 +130,4 @@ public class UISlider : SpriteRoot
 
 public class UIProgressBar : SpriteRoot
 {
-	public float value;
-
-	public float Value
-	{
-		get { return value; }
-		set { this.value = Math.Clamp(value, 0f, 1f); }
-	}
 }

@@ -22,7 +22,7 @@ namespace GoogleMobileAds.Api
 {
 	public enum AdPosition { Top, Bottom }
 
-	public enum Gender { Unknown, Male, Female }
+	public enum Gender { Unknown, Male }
 
 	public class AdSize
 	{

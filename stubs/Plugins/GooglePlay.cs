@@ -15,7 +15,7 @@ public enum GPConnectionState { STATE_UNCONFIGURED, STATE_DISCONNECTED, STATE_CO
 
 public enum GP_ConnectionResultCode
 {
-	SUCCESS, SIGN_IN_REQUIRED, NETWORK_ERROR, INTERNAL_ERROR, CANCELED, SIGN_IN_CANCELED, SIGN_IN_FAILED
+	SUCCESS, NETWORK_ERROR, SIGN_IN_CANCELED
 }
 
 public class GooglePlayConnectionResult
@@ -51,13 +51,6 @@ public class GooglePlayConnection : Singleton<GooglePlayConnection>
 		if (result.IsSuccess) ActionPlayerConnected?.Invoke();
 	}
 
-	public void Disconnect()
-	{
-		if (State != GPConnectionState.STATE_CONNECTED) return;
-		State = GPConnectionState.STATE_DISCONNECTED;
-		ActionPlayerDisconnected?.Invoke();
-	}
-
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
@@ -87,7 +80,7 @@ public class GP_LeaderboardResult : GooglePlayResult
 
 public enum GPAchievementType { TYPE_STANDARD, TYPE_INCREMENTAL }
 
-public enum GPAchievementState { STATE_UNLOCKED, STATE_REVEALED, STATE_HIDDEN }
+public enum GPAchievementState { STATE_UNLOCKED, STATE_REVEALED }
 
 public class GPAchievement
 {
@@ -255,7 +248,7 @@ public class GooglePlaySavedGamesManager : Singleton<GooglePlaySavedGamesManager
 	}
 }
 
-public enum AndroidDialogTheme { Holo_Dark, Holo_Light }
+public enum AndroidDialogTheme { Holo_Dark }
 
 public class AndroidDialog
 {

@@ -33,7 +33,6 @@ namespace SA.IOSNative.StoreKit
 	public class RestoreResult : Result
 	{
 		public RestoreResult() { }
-		public RestoreResult(Error error) : base(error) { }
 	}
 
 	public class VerificationResponse
@@ -100,7 +99,7 @@ public static class IOSNativePopUpManager
 	}
 }
 
-public enum GK_TimeSpan { TODAY, WEEK, ALL_TIME }
+public enum GK_TimeSpan { TODAY, ALL_TIME }
 
 public enum GK_CollectionType { GLOBAL, FRIENDS }
 
@@ -117,7 +116,6 @@ public class GK_Score
 
 public class GK_Leaderboard
 {
-	public string Id;
 	public List<GK_Score> CurrentPlayerScores = new List<GK_Score>();
 
 	public GK_Score GetCurrentPlayerScore(GK_TimeSpan timeSpan, GK_CollectionType collection)
@@ -129,9 +127,6 @@ public class GK_Leaderboard
 public class GK_LeaderboardResult : Result
 {
 	public GK_Leaderboard Leaderboard { get; private set; }
-
-	public GK_LeaderboardResult(GK_Leaderboard leaderboard) { Leaderboard = leaderboard; }
-	public GK_LeaderboardResult(GK_Leaderboard leaderboard, Error error) : base(error) { Leaderboard = leaderboard; }
 }
 
 public class iCloudManager : Singleton<iCloudManager>

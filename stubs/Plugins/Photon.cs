@@ -67,8 +67,6 @@ public class PhotonStream
 	}
 
 	public bool isWriting { get { return writing; } }
-	public bool isReading { get { return !writing; } }
-	public int Count { get { return data.Count; } }
 
 	public void SendNext(object obj)
 	{
@@ -92,8 +90,6 @@ public class PhotonStream
 
 public struct PhotonMessageInfo
 {
-	public PhotonPlayer sender;
-	public double timestamp;
 }
 
 [AttributeUsage(AttributeTargets.Method)]

@@ -44,19 +44,13 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get; internal set; }
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float unscaledTime => realtimeSinceStartup;
-        public static float smoothDeltaTime => deltaTime;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; internal set; }
-        internal static float levelLoadTime;
         internal static void Reset()
         {
-            time = frameDelta = fixedTime = realtimeSinceStartup = unscaledDeltaTime = levelLoadTime = 0;
+            time = frameDelta = realtimeSinceStartup = unscaledDeltaTime = 0;
             timeScale = 1f; frameCount = 0; inFixed = false;
         }
     }
@@ -64,13 +58,11 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal readonly float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal bool done, endOfFrame;
         internal int yieldFrame;
         internal float waitUntil;
@@ -125,7 +117,7 @@ namespace UnityEngine
                     args = new[] { arg ?? (pt.IsValueType ? Activator.CreateInstance(pt) : null) };
                 }
                 object r = m.Invoke(target, args);
-                if (r is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e, name);
+                if (r is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, target); }
             catch (Exception e) { Debug.LogException(e, target); }
@@ -236,7 +228,7 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat) =>
             invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.time + delay, repeat = repeat });
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (owner.destroyed || !owner.gameObject.activeInHierarchy)
@@ -244,7 +236,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var co = new Coroutine { owner = owner, routine = routine };
             routines.Add(co);
             Step(co);
             return co;
@@ -271,7 +263,7 @@ namespace UnityEngine
             object y = co.routine.Current;
             if (y is WaitForSeconds w) co.waitUntil = Time.time + w.seconds;
             else if (y is WaitForEndOfFrame) co.endOfFrame = true;
-            else if (y is IEnumerator inner) co.waitFor = StartCoroutine(co.owner, inner, null);
+            else if (y is IEnumerator inner) co.waitFor = StartCoroutine(co.owner, inner);
             else if (y is Coroutine || y is WWW) co.waitFor = y;
         }
 
@@ -328,7 +320,6 @@ namespace UnityEngine
                 while (fixedAcc >= Time.fixedDeltaTime - 1e-6)
                 {
                     fixedAcc -= Time.fixedDeltaTime;
-                    Time.fixedTime += Time.fixedDeltaTime;
                     Time.inFixed = true;
                     try { CallAll("FixedUpdate"); Physics.Step(Time.fixedDeltaTime); }
                     finally { Time.inFixed = false; }
@@ -366,7 +357,6 @@ namespace UnityEngine
                 foreach (var g in objects.Where(g => g.IsLive && g.transform.parent == null && !g.keepOnLoad).ToList()) DestroyNow(g);
                 Application.loadedLevelName = level;
                 Application.loadedLevel = Application.LevelIndex(level);
-                Time.levelLoadTime = Time.time;
                 Debug.Log("LoadLevel: " + level);
                 EngineHost.RaiseLevelLoaded(level);
             }

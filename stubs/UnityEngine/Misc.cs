@@ -36,16 +36,7 @@ namespace UnityEngine
         public static int loadedLevel { get; internal set; } = -1;
         public static readonly List<string> openedURLs = new List<string>();
         public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => true;
-        public static bool isLoadingLevel => Scene.pendingLevel != null;
-        public static int levelCount => Project.SettingLines("EditorBuildSettings.txt").Count();
-        public static int targetFrameRate = -1;
-        public static bool runInBackground;
-        public static string version => "1.0";
         public static string dataPath => Project.Root;
-        public static string streamingAssetsPath => Path.Combine(Project.Root, "StreamingAssets");
-        public static string temporaryCachePath => Path.GetTempPath();
 
         public static string persistentDataPath
         {
@@ -62,19 +53,8 @@ namespace UnityEngine
 
         internal static int LevelIndex(string name) => Project.SettingLines("EditorBuildSettings.txt").ToList().IndexOf(name);
         public static void LoadLevel(string name) => Scene.pendingLevel = name;
-        public static void LoadLevel(int index)
-        {
-            var names = Project.SettingLines("EditorBuildSettings.txt").ToList();
-            if (index >= 0 && index < names.Count) LoadLevel(names[index]);
-            else Debug.LogError("Level " + index + " couldn't be loaded");
-        }
-        public static AsyncOperation LoadLevelAsync(string name) { LoadLevel(name); return new AsyncOperation(); }
         public static void OpenURL(string url) { openedURLs.Add(url); Debug.Log("OpenURL: " + url); }
-        public static void Quit() => Debug.Log("Application.Quit");
-        public static void ExternalCall(string f, params object[] args) => Debug.Log("ExternalCall: " + f);
     }
-
-    public class AsyncOperation : YieldInstruction { public bool isDone => true; public float progress => 1f; public bool allowSceneActivation = true; }
 
     public static class PlayerPrefs
     {
@@ -119,24 +99,18 @@ namespace UnityEngine
             File.WriteAllText(FilePath, sb.ToString());
         }
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => Prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
     }
 
     public static class Debug
     {
         public static readonly List<string> log = new List<string>();
         public static bool isDebugBuild => true;
-        public static bool developerConsoleVisible;
         static void Write(string prefix, string text)
         {
             lock (log) log.Add(text);
@@ -144,36 +118,20 @@ namespace UnityEngine
         }
         static string Text(object m) => m == null ? "Null" : m is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : m.ToString();
         public static void Log(object message) => Write("", Text(message));
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning: ", Text(message));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Write("Error: ", Text(message));
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Write("Exception: ", exception.ToString());
         public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float duration = 0, bool depthTest = true) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c = default, float duration = 0, bool depthTest = true) { }
-        public static void Break() { }
     }
 
     public class TextAsset : Object
     {
         readonly byte[] data;
         public TextAsset() : this(new byte[0]) { }
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? "")) { }
         public TextAsset(byte[] bytes) { data = bytes ?? new byte[0]; name = ""; }
         public byte[] bytes => (byte[])data.Clone();
         public string text => Encoding.UTF8.GetString(data);
         public override string ToString() => text;
-    }
-
-    public class ScriptableObject : Object
-    {
-        public static ScriptableObject CreateInstance(Type t) => (ScriptableObject)Activator.CreateInstance(t, true);
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
     }
 
     public static class Resources
@@ -181,7 +139,6 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
         public static Object Load(string path) => Load(path, typeof(Object));
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type type)
         {
             type ??= typeof(Object);
@@ -215,44 +172,26 @@ namespace UnityEngine
             if (typeof(GameObject).IsAssignableFrom(t) || typeof(Component).IsAssignableFrom(t)) return new[] { ".prefab" };
             return new[] { ".prefab", ".png", ".bytes", ".txt" };
         }
-        public static void UnloadAsset(Object o) { }
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
     }
 
     public struct LayerMask
     {
-        public int value;
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         static Dictionary<int, string> layers;
         static Dictionary<int, string> Layers() => layers ??= Project.SettingLines("TagManager.txt")
             .Select(l => l.Split(new[] { ' ' }, 2)).Where(p => p.Length == 2 && int.TryParse(p[0], out _))
             .GroupBy(p => int.Parse(p[0])).ToDictionary(g => g.Key, g => g.First()[1].Trim());
         public static int NameToLayer(string name) { foreach (var kv in Layers()) if (kv.Value == name) return kv.Key; return -1; }
-        public static string LayerToName(int layer) => Layers().TryGetValue(layer, out var n) ? n : "";
-        public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 
-    public struct Resolution { public int width, height, refreshRate; }
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+    public struct Resolution { public int width, height; }
 
     public static class Screen
     {
         public static int width { get; set; } = 960;
         public static int height { get; set; } = 640;
         public static float dpi { get; set; }
-        public static bool fullScreen = true, autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft = true, autorotateToLandscapeRight = true;
-        public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-        public static int sleepTimeout;
-        public static bool showCursor = true;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static Resolution currentResolution => new Resolution { width = width, height = height };
     }
-
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Menu = 319, Mouse0 = 323, Mouse1 = 324 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch { public int fingerId; public Vector2 position, deltaPosition; public float deltaTime; public int tapCount; public TouchPhase phase; }
 
     public static class Input
     {
@@ -260,29 +199,13 @@ namespace UnityEngine
         static readonly HashSet<int> pendingDown = new HashSet<int>(), down = new HashSet<int>();
         public static Vector3 mousePosition { get; set; }
         public static Vector3 acceleration { get; set; }
-        public static Touch[] touches = new Touch[0];
-        public static int touchCount => touches.Length;
-        public static bool multiTouchEnabled = true, anyKey, anyKeyDown;
-        public static Touch GetTouch(int i) => touches[i];
 
         public static void SetAxis(string name, float value) => axes[name] = value;
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0f;
-        public static float GetAxisRaw(string name) => GetAxis(name);
         public static void SetMouseButtonDown(int button) => pendingDown.Add(button);
         public static bool GetMouseButtonDown(int button) => down.Contains(button);
-        public static bool GetMouseButton(int button) => down.Contains(button);
-        public static bool GetMouseButtonUp(int button) => false;
-        public static bool GetButton(string name) => GetAxis(name) != 0;
-        public static bool GetButtonDown(string name) => false;
-        public static bool GetButtonUp(string name) => false;
-        public static bool GetKey(KeyCode k) => false;
-        public static bool GetKey(string k) => false;
-        public static bool GetKeyDown(KeyCode k) => false;
-        public static bool GetKeyDown(string k) => false;
-        public static bool GetKeyUp(KeyCode k) => false;
-        public static bool GetKeyUp(string k) => false;
         internal static void BeginFrame() { down.Clear(); down.UnionWith(pendingDown); pendingDown.Clear(); }
-        internal static void Clear() { axes.Clear(); pendingDown.Clear(); down.Clear(); mousePosition = Vector3.zero; acceleration = Vector3.zero; touches = new Touch[0]; }
+        internal static void Clear() { axes.Clear(); pendingDown.Clear(); down.Clear(); mousePosition = Vector3.zero; acceleration = Vector3.zero; }
     }
 
     public sealed class WWW : IDisposable
@@ -318,13 +241,8 @@ namespace UnityEngine
             if (owed > 0) task.Wait(TimeSpan.FromSeconds(Math.Min(owed, 30)));
         }
         public bool isDone { get { Sync(); return task.IsCompleted; } }
-        public float progress => isDone ? 1f : 0f;
         public string error => isDone ? err : null;
-        public byte[] bytes => isDone && data != null ? (byte[])data.Clone() : new byte[0];
         public string text => isDone && data != null ? Encoding.UTF8.GetString(data) : "";
-        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
-        public static string EscapeURL(string s) => Uri.EscapeDataString(s);
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s);
         public void Dispose() { }
     }
 
@@ -333,12 +251,7 @@ namespace UnityEngine
         protected readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         protected static T Answer<T>(string what) { Debug.Log("Android: " + what); return default; }
-        public T Call<T>(string method, params object[] args) => Answer<T>(className + "." + method);
-        public void Call(string method, params object[] args) => Answer<object>(className + "." + method);
         public T CallStatic<T>(string method, params object[] args) => Answer<T>(className + "." + method);
-        public void CallStatic(string method, params object[] args) => Answer<object>(className + "." + method);
-        public T Get<T>(string field) => default;
-        public T GetStatic<T>(string field) => default;
         public void Dispose() { }
     }
     public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }

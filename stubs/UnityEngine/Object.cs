@@ -7,22 +7,17 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum Space { World, Self }
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+    public enum SendMessageOptions { RequireReceiver }
+    public enum Space { Self }
 
     public class Object
     {
-        static int nextId;
         [NonSerialized] internal bool destroyed;
         [NonSerialized] string objName = "";
-        [NonSerialized] readonly int instanceId = ++nextId;
-        [NonSerialized] public HideFlags hideFlags;
 
         public string name { get => GetName(); set => SetName(value); }
         internal virtual string GetName() => objName;
         internal virtual void SetName(string n) => objName = n ?? "";
-        public int GetInstanceID() => instanceId;
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
         public static bool operator ==(Object a, Object b) { bool an = IsNull(a), bn = IsNull(b); return an || bn ? an && bn : ReferenceEquals(a, b); }
@@ -34,15 +29,12 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) => Scene.ScheduleDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Scene.DestroyNow(obj);
-        public static void DestroyObject(Object obj, float t = 0f) => Destroy(obj, t);
         public static void DontDestroyOnLoad(Object target)
         {
             if (target is Component c) target = c.gameObject;
             if (target is GameObject g) g.keepOnLoad = true;
         }
 
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null, null);
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Instantiate(original, position, rotation);
@@ -50,7 +42,6 @@ namespace UnityEngine
         internal object MemberwiseCloneFresh() { var o = (Object)MemberwiseClone(); return o; }
 
         public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object[] FindObjectsOfType(Type type)
         {
             if (typeof(GameObject).IsAssignableFrom(type))
@@ -84,11 +75,9 @@ namespace UnityEngine
             Scene.components.Add(t);
         }
 
-        public GameObject gameObject => this;
         public Transform transform => (Transform)comps[0];
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => !destroyed && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool active { get => activeInHierarchy; set => SetActive(value); }
         internal bool IsAsset => transform.root.gameObject.assetRoot;
         internal bool IsLive => !destroyed && !IsAsset;
 
@@ -99,8 +88,6 @@ namespace UnityEngine
             activeSelfFlag = value;
             Scene.ActivationChanged(this, was);
         }
-        public void SetActiveRecursively(bool value) { foreach (Transform t in transform.Walk()) t.gameObject.activeSelfFlag = value; }
-        public bool CompareTag(string t) => tag == t;
 
         public Component AddComponent(Type type)
         {
@@ -127,14 +114,7 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) =>
             transform.Walk().Where(t => includeInactive || t.gameObject.activeInHierarchy)
                 .SelectMany(t => t.gameObject.GetComponents(type)).ToArray();
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent(type); if (c != null) return c; }
-            return null;
-        }
-        public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
 
         public Renderer renderer => GetComponent<Renderer>();
         public Collider collider => GetComponent<Collider>();
@@ -142,11 +122,9 @@ namespace UnityEngine
         public AudioSource audio => GetComponent<AudioSource>();
         public Animation animation => GetComponent<Animation>();
         public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-        public Camera camera => GetComponent<Camera>();
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (destroyed) return;
@@ -155,14 +133,6 @@ namespace UnityEngine
                 if (!mb.destroyed) found |= Scene.Call(mb, methodName, value, true);
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = transform; t != null; t = t.parent) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var t in transform.Walk().ToArray()) if (t.gameObject.activeInHierarchy) t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
         }
 
         public static GameObject Find(string name)
@@ -175,22 +145,7 @@ namespace UnityEngine
             }
             return Scene.objects.FirstOrDefault(g => g.IsLive && g.activeInHierarchy && g.name == name);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => Scene.objects.FirstOrDefault(g => g.IsLive && g.activeInHierarchy && g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Scene.objects.Where(g => g.IsLive && g.activeInHierarchy && g.tag == tag).ToArray();
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var g = new GameObject(type.ToString());
-            var mf = g.AddComponent<MeshFilter>(); mf.sharedMesh = new Mesh { name = type.ToString() };
-            g.AddComponent<MeshRenderer>();
-            if (type == PrimitiveType.Sphere) g.AddComponent<SphereCollider>();
-            else if (type == PrimitiveType.Capsule) g.AddComponent<CapsuleCollider>();
-            else g.AddComponent<BoxCollider>();
-            return g;
-        }
     }
-
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public class Component : Object
     {
@@ -207,28 +162,18 @@ namespace UnityEngine
         public Rigidbody rigidbody => go.rigidbody;
         public AudioSource audio => go.audio;
         public Animation animation => go.animation;
-        public ParticleSystem particleSystem => go.particleSystem;
-        public Camera camera => go.camera;
 
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(string type) => go.GetComponent(type);
-        public Component[] GetComponents(Type type) => go.GetComponents(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public Component GetComponentInChildren(Type type) => go.GetComponentInChildren(type);
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
-        public Component GetComponentInParent(Type type) => go.GetComponentInParent(type);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 
         public void SendMessage(string methodName) => go.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
-        public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessageUpwards(methodName, value, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -246,36 +191,17 @@ namespace UnityEngine
                     Scene.Call(this, value ? "OnEnable" : "OnDisable", null, false);
             }
         }
-        public bool isActiveAndEnabled => enabledFlag && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool started;
-        public bool useGUILayout = true;
         public static void print(object message) => Debug.Log(message);
 
         public void Invoke(string methodName, float time) => Scene.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Scene.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Scene.invokes.RemoveAll(i => i.owner == this);
         public void CancelInvoke(string methodName) => Scene.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking() => Scene.invokes.Any(i => i.owner == this);
-        public bool IsInvoking(string methodName) => Scene.invokes.Any(i => i.owner == this && i.method == methodName);
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Scene.StartCoroutine(this, routine, null);
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var m = Scene.FindMethod(GetType(), methodName, value != null);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-            return Scene.StartCoroutine(this, e, methodName);
-        }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
-        public void StopCoroutine(string methodName) => Scene.StopCoroutines(r => r.owner == this && r.methodName == methodName);
-        public void StopCoroutine(IEnumerator routine) => Scene.StopCoroutines(r => r.owner == this && r.routine == routine);
-        public void StopCoroutine(Coroutine routine) => Scene.StopCoroutines(r => r == routine);
-        public void StopAllCoroutines() => Scene.StopCoroutines(r => r.owner == this);
+        public Coroutine StartCoroutine(IEnumerator routine) => Scene.StartCoroutine(this, routine);
     }
 
     public class Transform : Component, IEnumerable
@@ -305,7 +231,6 @@ namespace UnityEngine
         public Vector3 lossyScale => parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl);
         public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -314,7 +239,6 @@ namespace UnityEngine
         public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == this || (p != null && p.IsChildOf(this))) return;
@@ -335,11 +259,8 @@ namespace UnityEngine
 
         public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
         public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (var c in children.ToList()) c.parent = null; }
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
         internal IEnumerable<Transform> Walk() { yield return this; foreach (var c in children.ToList()) foreach (var d in c.Walk()) yield return d; }
 
         public Transform Find(string name)
@@ -355,41 +276,14 @@ namespace UnityEngine
         public Transform FindChild(string name) => Find(name);
 
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
-        public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-        public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
 
-        public void Translate(Vector3 t) => Translate(t, Space.Self);
-        public void Translate(Vector3 t, Space space) => position += space == Space.Self ? TransformDirection(t) : t;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
-        public void Translate(float x, float y, float z, Space space) => Translate(new Vector3(x, y, z), space);
-        public void Translate(Vector3 t, Transform relativeTo) => position += relativeTo ? relativeTo.TransformDirection(t) : t;
-        public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
         public void Rotate(Vector3 euler, Space space)
         {
             var q = Quaternion.Euler(euler);
             if (space == Space.Self) localRotation = localRot * q; else rotation = q * rotation;
         }
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-        public void Rotate(float x, float y, float z, Space space) => Rotate(new Vector3(x, y, z), space);
-        public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-        public void Rotate(Vector3 axis, float angle, Space space)
-        {
-            if (space == Space.Self) localRotation = localRot * Quaternion.AngleAxis(angle, axis);
-            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
         public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 d = worldPosition - position;
@@ -402,25 +296,9 @@ namespace UnityEngine
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type t) { m_Type0 = t; }
-        public RequireComponent(Type t, Type t2) { m_Type0 = t; m_Type1 = t2; }
-        public RequireComponent(Type t, Type t2, Type t3) { m_Type0 = t; m_Type1 = t2; m_Type2 = t3; }
     }
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
+    public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class PropertyAttribute : Attribute { }
-    public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string t) { } }
-    public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string t) { } }
-    public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
-    public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float h) { } }
-    public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int l) { } }
-    public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int a, int b) { } }
 }

@@ -5,28 +5,21 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1 }
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64
     }
-    public enum PhysicMaterialCombine { Average, Multiply, Minimum, Maximum }
 
     public class Rigidbody : Component
     {
         [NonSerialized] Vector3 vel, angVel;
         [NonSerialized] Vector3? inertia;
         Vector3 com;
-        public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f, sleepVelocity, sleepAngularVelocity;
-        public bool isKinematic, useGravity = true, freezeRotation, detectCollisions = true;
+        public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
+        public bool isKinematic, freezeRotation;
         public RigidbodyConstraints constraints;
-        public CollisionDetectionMode collisionDetectionMode;
-        public RigidbodyInterpolation interpolation;
-        public int solverIterationCount = 6;
 
         public Vector3 velocity { get => vel; set => vel = value; }
         public Vector3 angularVelocity { get => angVel; set => angVel = Clamp(value); }
@@ -35,37 +28,18 @@ namespace UnityEngine
         public Vector3 inertiaTensor { get => inertia ?? Vector3.one * mass; set => inertia = value; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void ResetCenterOfMass() => com = Vector3.zero;
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
-        public void Sleep() { vel = angVel = Vector3.zero; }
-        public void WakeUp() { }
-        public bool IsSleeping() => false;
-        public Vector3 GetPointVelocity(Vector3 p) => vel + Vector3.Cross(angVel, p - worldCenterOfMass);
-        public Vector3 GetRelativePointVelocity(Vector3 p) => GetPointVelocity(transform.TransformPoint(p));
 
         Vector3 Clamp(Vector3 w) => w.magnitude > maxAngularVelocity ? w.normalized * maxAngularVelocity : w;
 
-        public void AddForce(Vector3 f) => AddForce(f, ForceMode.Force);
-        public void AddForce(float x, float y, float z) => AddForce(new Vector3(x, y, z), ForceMode.Force);
         public void AddForce(float x, float y, float z, ForceMode mode) => AddForce(new Vector3(x, y, z), mode);
         public void AddForce(Vector3 f, ForceMode mode) { if (!isKinematic) vel += Change(f, mode, Vector3.one * mass); }
-        public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(f), mode);
         public void AddTorque(Vector3 t) => AddTorque(t, ForceMode.Force);
-        public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddTorque(new Vector3(x, y, z), mode);
         public void AddTorque(Vector3 t, ForceMode mode) { if (!isKinematic) angularVelocity = angVel + Change(t, mode, inertiaTensor); }
-        public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(t), mode);
         public void AddForceAtPosition(Vector3 f, Vector3 pos) => AddForceAtPosition(f, pos, ForceMode.Force);
         public void AddForceAtPosition(Vector3 f, Vector3 pos, ForceMode mode)
         {
             AddForce(f, mode);
             AddTorque(Vector3.Cross(pos - worldCenterOfMass, f), mode);
-        }
-        public void AddExplosionForce(float force, Vector3 pos, float radius, float upwards = 0, ForceMode mode = ForceMode.Force)
-        {
-            Vector3 d = worldCenterOfMass - pos;
-            if (radius > 0 && d.magnitude > radius) return;
-            AddForce(d.normalized * force * (radius > 0 ? 1 - d.magnitude / radius : 1), mode);
         }
 
         static Vector3 Change(Vector3 f, ForceMode mode, Vector3 m)
@@ -101,10 +75,8 @@ namespace UnityEngine
 
     public class PhysicMaterial : Object
     {
-        public float staticFriction = 0.6f, dynamicFriction = 0.6f, bounciness;
-        public PhysicMaterialCombine frictionCombine, bounceCombine;
+        public float staticFriction = 0.6f;
         public PhysicMaterial() { name = "Default"; }
-        public PhysicMaterial(string name) { this.name = name; }
     }
 
     public class Collider : Component
@@ -112,7 +84,6 @@ namespace UnityEngine
         public bool enabled = true, isTrigger;
         [NonSerialized] PhysicMaterial mat;
         PhysicMaterial shared;
-        public PhysicMaterial sharedMaterial { get => shared; set { shared = value; mat = null; } }
         public PhysicMaterial material
         {
             get
@@ -122,7 +93,6 @@ namespace UnityEngine
             }
             set { mat = value; shared = value; }
         }
-        public Rigidbody attachedRigidbody => gameObject.GetComponentInParent<Rigidbody>();
         internal virtual Vector3 LocalCenter => Vector3.zero;
         internal virtual Vector3 LocalSize => Vector3.one;
         public Bounds bounds
@@ -134,8 +104,6 @@ namespace UnityEngine
                 return new Bounds(transform.position + Vector3.Scale(LocalCenter, s), size);
             }
         }
-        public Vector3 ClosestPointOnBounds(Vector3 p) { var b = bounds; return Vector3.Min(Vector3.Max(p, b.min), b.max); }
-        public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) => Physics.RayAgainst(this, ray.origin, ray.direction, maxDistance, out hit);
     }
 
     public class BoxCollider : Collider
@@ -158,69 +126,42 @@ namespace UnityEngine
     }
     public class MeshCollider : Collider
     {
-        public Mesh sharedMesh; public bool convex, smoothSphereCollisions;
+        public Mesh sharedMesh;
         internal override Vector3 LocalCenter => sharedMesh != null ? sharedMesh.bounds.center : Vector3.zero;
         internal override Vector3 LocalSize => sharedMesh != null ? sharedMesh.bounds.size : Vector3.zero;
     }
 
-    public struct JointSpring { public float spring, damper, targetPosition; }
-    public struct WheelFrictionCurve { public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness; }
-    public struct WheelHit { public Collider collider; public Vector3 point, normal, forwardDir, sidewaysDir; public float force, forwardSlip, sidewaysSlip; }
     public class WheelCollider : Collider
     {
-        public Vector3 center; public float radius = 0.5f, suspensionDistance = 0.3f, mass = 1f, motorTorque, brakeTorque, steerAngle, forceAppPointDistance;
-        public JointSpring suspensionSpring;
-        public WheelFrictionCurve forwardFriction, sidewaysFriction;
-        [NonSerialized] public float rpm;
-        public bool isGrounded => Physics.Raycast(transform.TransformPoint(center), -transform.up, radius + suspensionDistance + 0.01f);
-        public bool GetGroundHit(out WheelHit hit)
-        {
-            hit = new WheelHit();
-            if (!Physics.Raycast(transform.TransformPoint(center), -transform.up, out RaycastHit r, radius + suspensionDistance + 0.01f)) return false;
-            hit.collider = r.collider; hit.point = r.point; hit.normal = r.normal;
-            return true;
-        }
+        public Vector3 center; public float radius = 0.5f;
         internal override Vector3 LocalCenter => center;
         internal override Vector3 LocalSize => new Vector3(0, radius * 2, radius * 2);
     }
 
     public struct RaycastHit
     {
-        public Vector3 point, normal;
         public float distance;
         public Collider collider;
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
-
-    public struct ContactPoint { public Vector3 point, normal; public Collider thisCollider, otherCollider; }
 
     public class Collision
     {
         public Collider collider;
-        public Vector3 relativeVelocity;
-        public ContactPoint[] contacts = new ContactPoint[0];
         public Collision() { }
-        public Collision(Collider other) { collider = other; }
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~4, AllLayers = -1, IgnoreRaycastLayer = 4;
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        public const int DefaultRaycastLayers = ~4;
         public static readonly HashSet<(int, int)> ignoredLayerPairs = new HashSet<(int, int)>();
         public static readonly HashSet<(Collider, Collider)> ignoredColliderPairs = new HashSet<(Collider, Collider)>();
 
-        public static void IgnoreLayerCollision(int a, int b) => IgnoreLayerCollision(a, b, true);
         public static void IgnoreLayerCollision(int a, int b, bool ignore)
         {
             var k = (Math.Min(a, b), Math.Max(a, b));
             if (ignore) ignoredLayerPairs.Add(k); else ignoredLayerPairs.Remove(k);
         }
-        public static bool GetIgnoreLayerCollision(int a, int b) => ignoredLayerPairs.Contains((Math.Min(a, b), Math.Max(a, b)));
         public static void IgnoreCollision(Collider a, Collider b) => IgnoreCollision(a, b, true);
         public static void IgnoreCollision(Collider a, Collider b, bool ignore)
         {
@@ -228,8 +169,7 @@ namespace UnityEngine
             if (ignore) { ignoredColliderPairs.Add((a, b)); ignoredColliderPairs.Add((b, a)); }
             else { ignoredColliderPairs.Remove((a, b)); ignoredColliderPairs.Remove((b, a)); }
         }
-        public static bool GetIgnoreCollision(Collider a, Collider b) => ignoredColliderPairs.Contains((a, b));
-        internal static void Clear() { ignoredLayerPairs.Clear(); ignoredColliderPairs.Clear(); gravity = new Vector3(0, -9.81f, 0); }
+        internal static void Clear() { ignoredLayerPairs.Clear(); ignoredColliderPairs.Clear(); }
 
         internal static void Step(float dt)
         {
@@ -244,14 +184,7 @@ namespace UnityEngine
             if (b.Contains(origin)) return false;
             var ray = new Ray(origin, dir);
             if (!b.IntersectRay(ray, out float d) || d > maxDistance) return false;
-            Vector3 p = ray.GetPoint(d), n = Vector3.zero, mn = b.min, mx = b.max;
-            float best = float.MaxValue;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Math.Abs(p[i] - mn[i]) < best) { best = Math.Abs(p[i] - mn[i]); n = Vector3.zero; n[i] = -1; }
-                if (Math.Abs(p[i] - mx[i]) < best) { best = Math.Abs(p[i] - mx[i]); n = Vector3.zero; n[i] = 1; }
-            }
-            hit = new RaycastHit { point = p, distance = d, normal = n, collider = c };
+            hit = new RaycastHit { distance = d, collider = c };
             return true;
         }
 
@@ -266,7 +199,6 @@ namespace UnityEngine
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
-        public static RaycastHit[] RaycastAll(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => RaycastAll(ray.origin, ray.direction, distance, layerMask);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
@@ -274,10 +206,5 @@ namespace UnityEngine
             hit = all.Length > 0 ? all[0] : default;
             return all.Length > 0;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(origin, direction, out _, distance, layerMask);
-        public static bool Raycast(Ray ray, out RaycastHit hit, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(ray.origin, ray.direction, out hit, distance, layerMask);
-        public static bool Raycast(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(ray.origin, ray.direction, out _, distance, layerMask);
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) => Raycast(start, end - start, (end - start).magnitude, layerMask);
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit, int layerMask = DefaultRaycastLayers) => Raycast(start, end - start, out hit, (end - start).magnitude, layerMask);
     }
 }
