@@ -234,10 +234,11 @@ public class AndroidAdsManager : MonoBehaviour
 		MonoBehaviour.print("HandleRewardBasedVideoLoaded event received.");
 		IsRewardedVideoReady = true;
 		// The scene name picks which manager owns the watch-ad button. Any scene other than
-		// "Garage" is routed to GameManager, so it must have a GameManager instance.
+		// "Garage" is routed to GameManager when it has one; the splashes have neither, and the
+		// managers read IsRewardedVideoReady when they start.
 		if(Application.loadedLevelName == "Garage"){
 			GarageManager.instance.ActivateShowAds();
-		}else{
+		}else if(GameManager.instance != null){
 			GameManager.instance.ActivateWatchAds();
 		}
 	}

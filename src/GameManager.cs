@@ -52,6 +52,8 @@ public class GameManager : MonoBehaviour {
 	void Start () {
 		balance = PlayerData.coins;
 		HUDCoin.Text = "" + balance;
+		if (AndroidAdsManager.instance.IsRewardedVideoReady)
+			ActivateWatchAds();
 
 		if (Database.racemode == RaceMode.Multiplayer) {
 			// The race waits for the other player: NetworkReady runs the intro sweep.

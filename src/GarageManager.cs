@@ -23,6 +23,14 @@ public class GarageManager : MonoBehaviour
 		}
 	}
 
+	void Start()
+	{
+		if(AndroidAdsManager.instance.IsRewardedVideoReady)
+		{
+			ActivateShowAds();
+		}
+	}
+
 	public void AddCash(int amount, bool playSound)
 	{
 		PlayerData.SetCoins(PlayerData.coins + amount);

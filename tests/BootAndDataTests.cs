@@ -38,6 +38,7 @@ public class BootAndDataTests : ServiceTest
 		EngineHost.RunSeconds(4.5f);
 		Assert.Equal(new[] { "Splash", "Garage" }, levels);
 		Assert.Equal(250, PlayerData.coins);
+		Assert.False(Logged("Exception"));
 	});
 
 	// Job 1: taps skip both splashes; a remembered sign-in cancel skips sign-in; removed ads start no banner.

@@ -91,16 +91,19 @@ public class ServicesTests : ServiceTest
 		Assert.Equal(10, PlayerData.coins);
 	}
 
-	// Job 16: banner, interstitial, video interstitial, then its fallback to the rewarded video paying in the Garage.
+	// Job 16: the rewarded video loaded in a splash; in the Garage: banner, interstitial, video interstitial,
+	// then its fallback to the rewarded video paying once.
 	[Fact]
 	public void Ads_GarageFlowPaysRewardedVideoAndRemovalStopsAds()
 	{
-		Level("Garage");
-		GarageManager garage = Garage();
-		garage.showAdsButton.SetActive(false);
+		Level("Splash");
 		AndroidAdsManager ads = AndroidAdsManager.instance;
 		ads.RequestBanner();
 		ads.InitAdmob();
+		Level("Garage");
+		GarageManager garage = Garage();
+		garage.showAdsButton.SetActive(false);
+		EngineHost.RunFrames(1);
 		Assert.True(ads.bannerView.IsVisible && garage.showAdsButton.activeSelf);
 		ads.ShowInterstitial();
 		ads.ShowVideoInterstitial();
