@@ -320,9 +320,12 @@ public class AndroidGameCenterManager : MonoBehaviour
 						Singleton<GooglePlayManager>.Instance.IncrementAchievement ("achievement_the_explorer",diff);
 					}
 				}
-				// Unlocked as soon as any one of the 45 vehicles has all 5 upgrade slots at 15.
+				// Unlocked as soon as any one of the 45 vehicles has all 5 upgrade slots at 15;
+				// locked vehicles have no slots.
 				if(ach.Name == "The Tuner" && ach.State != GPAchievementState.STATE_UNLOCKED){
 					for(int i=0;i < 45;i++){
+						if(PlayerData.upgradeLevel[i] == null)
+							continue;
 						bool upgraded = true;
 						for(int j=0;j < 5;j++){
 							if(PlayerData.upgradeLevel[i][j] != 15){

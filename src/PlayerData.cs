@@ -117,6 +117,7 @@ public class PlayerData : MonoBehaviour
 			Debug.Log("Loading CurrentGhost #" + x + " : " + data.currentGhost[x] + " | PData : " + currentGhost[x]);
 		}
 		UpdateUnlockedCharacter(data.unlockedCharacter);
+		SetCoinMultiplier(data.coinMultiplier);
 
 		for(int x = 0; x < data.unlockedVehicle.Length;x++){
 			if(data.unlockedVehicle[x]){

@@ -65,6 +65,7 @@ public class BootAndDataTests : ServiceTest
 	{
 		Assert.True(PlayerData.unlockedVehicle[0] && PlayerData.unlockedLevel[0] && PlayerData.unlockedCharacter[0]);
 		Assert.True(PlayerData.currentGhost[1] == -1 && PlayerData.upgradeLevel[1] == null && PlayerData.upgradeLevel[0] != null);
+		GooglePlayConnection.Instance.Connect();
 		PlayerData.SetCoins(1000000);
 		PlayerData.SetUnlockedVehicle(1);
 		PlayerData.SetUnlockedLevel(1);

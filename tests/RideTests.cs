@@ -89,6 +89,7 @@ public class RideTests : EngineTest
 	[Fact] // Job 3: a back and a front flip pay 50 each, a 4.5 s jump pays its airtime on landing, achievements and voices follow
 	public void Flips_and_airtime_pay_on_landing()
 	{
+		GooglePlayConnection.Instance.Connect();
 		Ride();
 		Jump(225, 330f, 10f);
 		Assert.Equal(1, r.game.backFlipParticle.particleCount);

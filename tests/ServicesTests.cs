@@ -9,22 +9,23 @@ public class ServicesTests : ServiceTest
 	static GPAchievement Ach(string id, string name, int steps, int total) =>
 		new GPAchievement { Id = id, Name = name, CurrentSteps = steps, TotalSteps = total };
 
-	// Job 15: on connect the achievement sync pushes only the shortfall and unlocks the tuner; scores reach their board.
+	// Job 15: on connect the achievement sync pushes only the shortfall and unlocks the tuner past
+	// locked vehicles; scores reach their board.
 	[Fact]
 	public void GooglePlay_ConnectSyncsAchievementsAndSubmitsScores()
 	{
 		PlayerData.SetUnlockedVehicle(3);
 		PlayerData.SetUnlockedVehicle(4);
-		PlayerData.UpdateUpgradeLevel(0, new[] { 15, 15, 15, 15, 15 });
+		PlayerData.UpdateUpgradeLevel(4, new[] { 15, 15, 15, 15, 15 });
 		GooglePlayManager gp = GooglePlayManager.Instance;
 		gp.Achievements.AddRange(new[] {
-			Ach("achievement_the_collector", "The Collector", 1, 45),
 			Ach("achievement_the_explorer", "The Explorer", 5, 16),
-			Ach("achievement_the_tuner", "The Tuner", 0, 0) });
+			Ach("achievement_the_tuner", "The Tuner", 0, 0),
+			Ach("achievement_the_collector", "The Collector", 1, 45) });
 		AndroidGameCenterManager.instance.Init();
 		EngineHost.RunFrames(1);
-		Assert.True(gp.Achievements[0].CurrentSteps == 3 && gp.Achievements[1].CurrentSteps == 5);
-		Assert.Equal(GPAchievementState.STATE_UNLOCKED, gp.Achievements[2].State);
+		Assert.True(gp.Achievements[0].CurrentSteps == 5 && gp.Achievements[2].CurrentSteps == 3);
+		Assert.Equal(GPAchievementState.STATE_UNLOCKED, gp.Achievements[1].State);
 		PlayerData.SetHighscoreDistance(2, 300);
 		Assert.Equal(300, gp.BestScores["leaderboard_stinky_sewer"]);
 	}
@@ -44,6 +45,9 @@ public class ServicesTests : ServiceTest
 			Assert.True(gc.failedLogin && GooglePlayManager.Instance.BestScores.Count == 0);
 		}
 		Assert.Equal(1, PlayerPrefs.GetInt("CancelLogin"));
+		gc.failedLogin = false; // the next start remembers the cancel and does not connect
+		gc.SendScore(0, 100);
+		Assert.Empty(GooglePlayManager.Instance.BestScores);
 		gc.isInitialized = false;
 		gc.Init();
 		gc.SendScore(0, 100);
@@ -57,8 +61,10 @@ public class ServicesTests : ServiceTest
 		AndroidGameCenterManager gc = AndroidGameCenterManager.instance;
 		EngineHost.RunFrames(1);
 		PlayerData.SetCoins(777);
+		PlayerData.SetCoinMultiplier(2);
 		gc.PrepareData();
 		PlayerData.SetCoins(5);
+		PlayerData.SetCoinMultiplier(0);
 		gc.SendMessage("ActionNewGameSaveRequest");
 		EngineHost.RunFrames(1);
 		GooglePlaySavedGamesManager saves = GooglePlaySavedGamesManager.Instance;
@@ -66,7 +72,7 @@ public class ServicesTests : ServiceTest
 		Assert.True(Logged("Save Result: Data Saved"));
 		saves.LoadSnapshot();
 		EngineHost.RunFrames(1);
-		Assert.Equal(777, PlayerData.coins);
+		Assert.True(PlayerData.coins == 777 && PlayerData.coinMultiplier == 2);
 		Assert.Equal("Garage", Application.loadedLevelName);
 	}
 
@@ -234,7 +240,8 @@ public class ServicesTests : ServiceTest
 		finally { EngineHost.frameTime = frame; Database.isTestBuild = true; }
 	}
 
-	// Jobs 23, 24, 27: play-session calls reach the Android side, log wrappers keep their level, the iOS interstitial call logs.
+	// Jobs 23, 24, 27: play-session calls reach the Android side, log wrappers keep their level (a release
+	// build drops them), the iOS interstitial call logs.
 	[Fact]
 	public void AndroidBridgeLogWrappersAndIOSInterstitial()
 	{
@@ -254,5 +261,12 @@ public class ServicesTests : ServiceTest
 		}
 		finally { Console.SetOut(console); }
 		Assert.Equal("a\nWarning: b\nError: c\nException: System.Exception: d\n", written.ToString().Replace("\r", ""));
+		Debug.isDebugBuild = false;
+		int logged = Debug.log.Count;
+		Utils.DebugLog("e");
+		Utils.DebugLogWarning("e");
+		Utils.DebugLogError("e");
+		Utils.DebugLogException(new Exception("e"), null);
+		Assert.Equal(logged, Debug.log.Count);
 	}
 }

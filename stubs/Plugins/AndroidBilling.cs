@@ -8,13 +8,11 @@ public class BillingResult
 {
 	public bool IsSuccess;
 	public string Message;
-	public string ProductId;
 
-	public BillingResult(bool isSuccess, string message, string productId = "")
+	public BillingResult(bool isSuccess, string message)
 	{
 		IsSuccess = isSuccess;
 		Message = message;
-		ProductId = productId;
 	}
 }
 
@@ -30,7 +28,6 @@ public class AndroidInAppPurchaseManager
 	public static event Action<BillingResult> ActionBillingSetupFinished;
 
 	public readonly List<string> Products = new List<string>();
-	public bool IsConnected { get; private set; }
 
 	public void AddProduct(string productId)
 	{
@@ -39,7 +36,6 @@ public class AndroidInAppPurchaseManager
 
 	public void Connect()
 	{
-		IsConnected = true;
 		Debug.Log("[Billing stand-in] billing set up, " + Products.Count + " products");
 		ActionBillingSetupFinished?.Invoke(new BillingResult(true, "Billing set up"));
 	}

@@ -1,7 +1,8 @@
 // Stand-in for the Android native plug-in's Google Play part (sign-in, leaderboards, achievements,
 // saved games) and its native popups. No service is reached: Connect answers at once through the
 // connection events (success unless the host set GooglePlayConnection.nextResult), scores,
-// achievements and snapshots are kept in memory, popups only log.
+// achievements and snapshots are kept in memory, popups only log. As the real service, scores and
+// achievement updates need a connection: without one they store nothing and answer failed.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -116,8 +117,15 @@ public class GooglePlayManager : Singleton<GooglePlayManager>
 	public List<GPAchievement> Achievements = new List<GPAchievement>();
 	public Dictionary<string, long> BestScores = new Dictionary<string, long>();
 
+	static bool Connected { get { return GooglePlayConnection.State == GPConnectionState.STATE_CONNECTED; } }
+
 	public void SubmitScore(string leaderboardId, long score, string scoreTag)
 	{
+		if (!Connected)
+		{
+			ActionScoreSubmited?.Invoke(new GP_LeaderboardResult(false, "not connected"));
+			return;
+		}
 		long best;
 		if (!BestScores.TryGetValue(leaderboardId, out best) || score > best) BestScores[leaderboardId] = score;
 		ActionScoreSubmited?.Invoke(new GP_LeaderboardResult(true, "Score " + score + " submitted to " + leaderboardId));
@@ -134,8 +142,15 @@ public class GooglePlayManager : Singleton<GooglePlayManager>
 		return a;
 	}
 
+	bool Refused(string achievementId)
+	{
+		if (!Connected) ActionAchievementUpdated?.Invoke(new GP_AchievementResult(achievementId, false, "not connected"));
+		return !Connected;
+	}
+
 	public void UnlockAchievement(string achievementId)
 	{
+		if (Refused(achievementId)) return;
 		GPAchievement a = Find(achievementId, GPAchievementType.TYPE_STANDARD);
 		a.State = GPAchievementState.STATE_UNLOCKED;
 		if (a.Type == GPAchievementType.TYPE_INCREMENTAL) a.CurrentSteps = a.TotalSteps;
@@ -145,6 +160,7 @@ public class GooglePlayManager : Singleton<GooglePlayManager>
 	// An achievement not seeded is created with no step limit (TotalSteps 0).
 	public void IncrementAchievement(string achievementId, int numsteps)
 	{
+		if (Refused(achievementId)) return;
 		GPAchievement a = Find(achievementId, GPAchievementType.TYPE_INCREMENTAL);
 		a.CurrentSteps += numsteps;
 		if (a.TotalSteps > 0 && a.CurrentSteps >= a.TotalSteps)

@@ -54,8 +54,6 @@ namespace SA.IOSNative.StoreKit
 		readonly List<string> productIds = new List<string>();
 		readonly List<string> restorable = new List<string>();
 
-		public bool IsStoreLoaded { get; private set; }
-
 		public void AddProductId(string productId)
 		{
 			if (!productIds.Contains(productId)) productIds.Add(productId);
@@ -70,7 +68,6 @@ namespace SA.IOSNative.StoreKit
 		public void LoadStore(bool forceReload)
 		{
 			Products = productIds.ConvertAll(id => new Product { Id = id, IsAvailable = true });
-			IsStoreLoaded = true;
 			Debug.Log("[Store stand-in] store loaded, " + Products.Count + " products");
 			OnStoreKitInitComplete?.Invoke(new Result());
 		}

@@ -27,6 +27,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             GUI.calls.Clear(); GUI.matrix = Matrix4x4.identity;
             lock (Debug.log) Debug.log.Clear();
+            Debug.isDebugBuild = true;
         }
 
         internal static void RaiseLevelLoaded(string name)

@@ -110,7 +110,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static readonly List<string> log = new List<string>();
-        public static bool isDebugBuild => true;
+        // Host-facing: the build setting (true as in the editor and development builds, false for release).
+        public static bool isDebugBuild { get; set; } = true;
         static void Write(string prefix, string text)
         {
             lock (log) log.Add(text);
