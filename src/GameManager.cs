@@ -36,11 +36,14 @@ public class GameManager : MonoBehaviour {
 	public Vector3 enemySpawn;
 	public float zoomFieldOfView = 40f;
 	public float stuckTime = 3f;
+	// Below this speed a vehicle that has stayed on the ground counts as stuck.
+	public float stuckSpeed = 1f;
 
 	private bool isFinished = false;
 	private bool hasBeaten = false;
 	private bool isChallenged = false;
 	private float challengeDistance = 0;
+	private bool stuckWatch = false;
 
 	void Awake () {
 		instance = this;
@@ -77,7 +80,8 @@ public class GameManager : MonoBehaviour {
 			Time.timeScale = 0f;
 			cinematicCam.StrafeUp();
 		} else {
-			StartGame();
+			// After every object of the scene has started, whatever their order.
+			Invoke("StartGame", 0f);
 		}
 	}
 
@@ -86,6 +90,18 @@ public class GameManager : MonoBehaviour {
 		if (isChallenged && hasStart && !isDead && playerCar.position.z > challengeDistance) {
 			isChallenged = false;
 			Beating();
+		}
+
+		// The stuck count shows and runs only while the vehicle stands still.
+		if (stuckWatch && hasStart && !isDead) {
+			bool standing = playerController.body.velocity.magnitude < stuckSpeed;
+			if (standing != GUIList.stuckCount.activeSelf) {
+				GUIList.stuckCount.SetActive(standing);
+				if (standing)
+					Invoke("StuckOut", stuckTime);
+				else
+					CancelInvoke("StuckOut");
+			}
 		}
 	}
 
@@ -162,11 +178,11 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public void StartStuckCount () {
-		GUIList.stuckCount.SetActive(true);
-		Invoke("StuckOut", stuckTime);
+		stuckWatch = true;
 	}
 
 	public void CancelStuckCount () {
+		stuckWatch = false;
 		CancelInvoke("StuckOut");
 		GUIList.stuckCount.SetActive(false);
 	}

@@ -259,13 +259,29 @@ public class RaceTests : EngineTest
 		Assert.Equal(5f, r.game.cinematicCam.transform.localPosition.z);
 	}
 
-	// Job 8: outside a battle the race starts at once; a worse distance keeps the best; a second finish counts nothing.
+	// Jobs 8, 13: outside a battle the race starts after every object of the scene has started (the GameManager
+	// first here): main camera and HUD on, buttons on, the forward button drives the rear wheel.
+	[Fact]
+	public void RaceStartsAfterTheWholeSceneHasStarted()
+	{
+		VehicleScene.Rig r = VehicleScene.Build();
+		r.input.useGUIasInput = true;
+		UIButton forward = r.game.GetComponentInChildren<MoveButtonController>().moveForwardButton;
+		Assert.True(r.game.hasStart && r.cams.mainCamera.enabled && r.gui.topGUI.gameObject.activeSelf);
+		Assert.Equal(UIButton.CONTROL_STATE.NORMAL, forward.controlState);
+		r.ground.gameObject.SendMessage("OnTriggerEnter", VehicleScene.Box("floor"));
+		forward.OnInput(POINTER_INFO.INPUT_EVENT.PRESS);
+		EngineHost.RunFrames(10);
+		Assert.True(r.rear.angularVelocity.x > 5f);
+		Assert.False(Logged("Exception"));
+	}
+
+	// Job 8: a worse distance keeps the best; a second finish counts nothing.
 	[Fact]
 	public void FinishKeepsTheBetterDistanceAndCountsOnce()
 	{
 		PlayerData.LoadLocalData();
 		VehicleScene.Rig r = VehicleScene.Build();
-		Assert.True(r.game.hasStart);
 		PlayerData.highscoreLevel[0] = 100;
 		r.body.position = new Vector3(0, 0, 42);
 		r.game.FinishGUI();

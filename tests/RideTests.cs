@@ -213,11 +213,17 @@ public class RideTests : EngineTest
 		Assert.False(r.game.isDead);
 	}
 
-	[Fact] // Job 5: below the race levels leaving does not cancel, and the stuck time ends the run in place (no ragdoll)
+	[Fact] // Job 5: riding on along the ground is never stuck; standing still it is, below the race levels leaving
+	// does not cancel, and the stuck time ends the run in place (no ragdoll)
 	public void Stuck_count_ends_the_run_before_the_race_levels()
 	{
 		Ride();
-		Ground(true); Stay(3.1f); Ground(false);
+		r.body.velocity = new Vector3(0, 0, 12);
+		Ground(true); Stay(10f);
+		Assert.False(r.game.isDead || r.gui.stuckCount.activeSelf);
+		r.body.velocity = Vector3.zero; Frames(1);
+		Assert.True(r.gui.stuckCount.activeSelf);
+		Ground(false);
 		EngineHost.RunSeconds(r.game.stuckTime + 0.1f);
 		Assert.Equal(GameManager.LoseState.Lose, r.game.loseState);
 		Assert.True(r.gui.finishBG.gameObject.activeSelf && !r.input.enabled);

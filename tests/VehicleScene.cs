@@ -44,7 +44,8 @@ public static class VehicleScene
 		return g.Put<BoxCollider>();
 	}
 
-	// GameManager, GuiList (every GameObject/Transform/AudioSource/GUI-kit field filled), GameInput, CamMarker, buttons.
+	// GameManager (first, so it starts before the others), GuiList (every GameObject/Transform/AudioSource/GUI-kit
+	// field filled), GameInput, CamMarker, buttons.
 	public static Rig World()
 	{
 		PlayerData.coins = 1000;
@@ -52,6 +53,7 @@ public static class VehicleScene
 		var r = new Rig();
 		var g = Go("game", null, false);
 		Transform t = g.transform;
+		r.game = g.Put<GameManager>();
 		var move = Go("move", t).Put<MoveButtonController>();
 		foreach (var f in typeof(MoveButtonController).GetFields())
 			if (f.FieldType == typeof(UIButton)) f.SetValue(move, Go(f.Name, move.transform).Put<UIButton>());
@@ -75,14 +77,12 @@ public static class VehicleScene
 		Go("drops", splash).Put<ParticleSystem>(); Go("foam", splash).Put<ParticleSystem>();
 		var blob = EngineHost.Prefab("blobPlayer");
 		blob.Put<BlobShadowFollow>();
-		r.game = g.Put<GameManager>(m =>
-		{
-			m.GUIList = r.gui; m.HUDCoin = r.gui.coinText; m.HUDBonus = bonus; m.acceleroBar = r.gui.acceleroBar;
-			m.backFlipParticle = Go("backFlip", t).Put<ParticleSystem>();
-			m.frontFlipParticle = Go("frontFlip", t).Put<ParticleSystem>();
-			m.terrainParticle = Go("dust", t).Put<ParticleSystem>();
-			m.waterSplash = splash; m.blobPlayer = blob;
-		});
+		GameManager m = r.game;
+		m.GUIList = r.gui; m.HUDCoin = r.gui.coinText; m.HUDBonus = bonus; m.acceleroBar = r.gui.acceleroBar;
+		m.backFlipParticle = Go("backFlip", t).Put<ParticleSystem>();
+		m.frontFlipParticle = Go("frontFlip", t).Put<ParticleSystem>();
+		m.terrainParticle = Go("dust", t).Put<ParticleSystem>();
+		m.waterSplash = splash; m.blobPlayer = blob;
 		g.SetActive(true);
 		return r;
 	}
