@@ -125,6 +125,13 @@ public class GameManager : MonoBehaviour {
 	public void Lose (LoseState state) {
 		loseState = state;
 		isDead = true;
+
+		// The other player learns of the loss from the local player's stream.
+		if (Database.racemode == RaceMode.Multiplayer) {
+			foreach (NetworkMovement movement in FindObjectsOfType<NetworkMovement>())
+				if (movement.photonView.isMine)
+					movement.SetDead();
+		}
 	}
 
 	public void FinishGUI () {

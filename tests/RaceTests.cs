@@ -340,18 +340,21 @@ public class RaceTests : EngineTest
 		Assert.True(r.gui.trophy.activeSelf);
 	}
 
-	// Job 9: a remote death is ignored once the player is out, and beats the player ahead at once.
+	// Job 9: the player's crash goes out in the local stream; a remote death is ignored once the player is
+	// out, and beats the player ahead at once.
 	[Fact]
-	public void RemoteDeathAheadBeatsAtOnce()
+	public void CrashIsSentAndRemoteDeathAheadBeatsAtOnce()
 	{
 		Database.racemode = RaceMode.Multiplayer;
 		VehicleScene.Rig r = Race(0);
 		NewGhost();
 		NetworkMovement local = VehicleScene.Go("local").Put<NetworkMovement>(), remote = VehicleScene.Go("remote").Put<NetworkMovement>();
+		remote.photonView.isMine = false;
 		EngineHost.RunFrames(1);
 		r.body.position = new Vector3(0, 0, 60);
-		local.SetDead();
-		r.game.isDead = true;
+		r.head.gameObject.SendMessage("OnTriggerEnter", VehicleScene.Box("rock"));
+		Assert.True(r.game.isDead);
+		Assert.Equal(new object[] { false, true }, new[] { Third(remote), Third(local) });
 		Sync(local, remote);
 		Assert.False(r.gui.trophy.activeSelf);
 		r.game.isDead = false;
@@ -364,6 +367,15 @@ public class RaceTests : EngineTest
 		var w = new PhotonStream(true);
 		Serialize(from, w);
 		Serialize(to, w.ToReader());
+	}
+
+	static object Third(NetworkMovement n)
+	{
+		var w = new PhotonStream(true);
+		Serialize(n, w);
+		PhotonStream read = w.ToReader();
+		read.ReceiveNext(); read.ReceiveNext();
+		return read.ReceiveNext();
 	}
 
 	static void Serialize(NetworkMovement n, PhotonStream s) =>
