@@ -62,7 +62,9 @@ public class Ghost : MonoBehaviour {
 
 			againstGhost = GameManager.instance.againstGhost;
 
-			smokePS.Stop();
+			// A ghost without vehicle has no smoke, wheels, driver or ragdoll: those parts are skipped.
+			if (smokePS != null)
+				smokePS.Stop();
 		}
 	}
 
@@ -101,6 +103,8 @@ public class Ghost : MonoBehaviour {
 
 	void ActivateRagdoll() {
 
+		if (driver == null)
+			return;
 		driver.animation.enabled = false;
 		driver.transform.parent = null;
 		GetComponent<RagdollReference>().ActivateRagdoll();
@@ -308,6 +312,8 @@ public class Ghost : MonoBehaviour {
 		gameObject.transform.position = new Vector3 (-4, posY, posX);
 		gameObject.transform.rotation = new Quaternion (rotX,rotY,rotZ,rotW);
 
+		if (rearWheel == null)
+			return;
 		float wheelRot = Mathf.Lerp(loadedGhostingData.wheelRotZ[indexCheck], loadedGhostingData.wheelRotZ[indexCheck+1],scalar);
 		rearWheel.eulerAngles = new Vector3(rearWheel.eulerAngles.x, rearWheel.eulerAngles.y, wheelRot);
 		frontWheel.eulerAngles = new Vector3(rearWheel.eulerAngles.x, rearWheel.eulerAngles.y, wheelRot);

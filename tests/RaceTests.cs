@@ -73,6 +73,24 @@ public class RaceTests : EngineTest
 		Assert.False(gm.GUIList.trophy.activeSelf);
 	}
 
+	// Jobs 6, 7: a ghost without vehicle replays its run to the end, is marked out and hides the knob.
+	[Fact]
+	public void GhostWithoutVehicleReplaysToItsEnd()
+	{
+		Database.isBattle = true;
+		GameManager gm = LightGm(10);
+		gm.againstGhost = true;
+		Enemies().LoadVehicle((VehicleType)(-1), Vector3.zero);
+		Ghost g = Ghost.instance;
+		g.ghostData = new TextAsset(Bytes(Run(-1, 0, 0, 0.1f, 30)));
+		g.LoadGhost(false);
+		EngineHost.RunFrames(1);
+		g.StartPlay();
+		EngineHost.RunFrames(8);
+		Assert.True(g.IsGhostDead() && !gm.GUIList.distanceBarEnemy.gameObject.activeSelf);
+		Assert.False(Logged("Exception"));
+	}
+
 	// Job 6: bytes of a ghost received are kept and written to disk a second later (the buffer mend).
 	[Fact]
 	public void ReceivedGhostBytesAreWrittenToDisk()
