@@ -278,14 +278,16 @@ public class RaceTests : EngineTest
 	}
 
 	// Jobs 8, 13: outside a battle the race starts after every object of the scene has started (the GameManager
-	// first here): main camera and HUD on, buttons on, the forward button drives the rear wheel.
+	// first here): main camera and HUD on, buttons on, the forward button drives the rear wheel; a rewarded
+	// video loaded before shows the watch-ad button.
 	[Fact]
 	public void RaceStartsAfterTheWholeSceneHasStarted()
 	{
+		AndroidAdsManager.instance.IsRewardedVideoReady = true;
 		VehicleScene.Rig r = VehicleScene.Build();
 		r.input.useGUIasInput = true;
 		UIButton forward = r.game.GetComponentInChildren<MoveButtonController>().moveForwardButton;
-		Assert.True(r.game.hasStart && r.cams.mainCamera.enabled && r.gui.topGUI.gameObject.activeSelf);
+		Assert.True(r.game.hasStart && r.cams.mainCamera.enabled && r.gui.topGUI.gameObject.activeSelf && r.gui.watchAds.activeSelf);
 		Assert.Equal(UIButton.CONTROL_STATE.NORMAL, forward.controlState);
 		r.ground.gameObject.SendMessage("OnTriggerEnter", VehicleScene.Box("floor"));
 		forward.OnInput(POINTER_INFO.INPUT_EVENT.PRESS);
