@@ -192,7 +192,9 @@ public class CountryDetection : MonoBehaviour
 		if (request.error != null)
 					Debug.Log(request.error);
 
-		if (request.isDone && (request.error == null) && request.text != null)
+		// A page without the three keys, such as an error or rate-limit page, counts as failed.
+		if (request.isDone && (request.error == null) && request.text != null && request.text.Contains("countryCode")
+		    && request.text.Contains("longitude") && request.text.Contains("latitude"))
 		{
 			// Skips the key (11 chars) plus the three characters of quote, colon and quote to
 			// reach the two-letter value.
@@ -229,6 +231,7 @@ public class CountryDetection : MonoBehaviour
 		{
 			countryCode = "XX";
 		}
+		request.Dispose();
 		Debug.Log("Country Code Found by IP : " + countryCode);
 
 

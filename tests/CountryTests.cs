@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -16,6 +19,22 @@ public class CountryTests : EngineTest, IDisposable
 	{
 		server = GeoIpServer.Start(0, csv ?? Path.Combine(Application.dataPath, "stubs/GeoIp/ranges.csv"));
 		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + server.Port);
+	}
+
+	// A proxy that answers one request with a 200 page that is not the service's JSON.
+	static TcpListener Page(string body)
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port);
+		Task.Run(async () =>
+		{
+			using TcpClient c = await l.AcceptTcpClientAsync();
+			NetworkStream s = c.GetStream();
+			await s.ReadAsync(new byte[4096]);
+			await s.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body));
+		});
+		return l;
 	}
 
 	static GeoLocation Geo() => Add<GeoLocation>("Geo", g => { g.flag = new GameObject("Flag", typeof(MeshRenderer)); g.enemyFlag = new GameObject("Foe", typeof(MeshRenderer)); });
@@ -73,7 +92,7 @@ public class CountryTests : EngineTest, IDisposable
 		Assert.Equal(("FR", "France", "Europe", true), (cd.countryCode, cd.countryName, cd.continentName, cd.success));
 	}
 
-	[Fact] // Job 10: an address outside the ranges is "XX", shown as unknown and never saved
+	[Fact] // Job 10: an address outside the ranges, or a page without the keys, is "XX", shown as unknown and never saved
 	public void Country_UnknownIsXX()
 	{
 		Directory.CreateDirectory(dataPath);
@@ -86,6 +105,11 @@ public class CountryTests : EngineTest, IDisposable
 		Assert.Contains(GUI.calls, c => c.kind == "Label" && c.text == "Could not determine Location");
 		Assert.Equal("xx", Flag(GeoLocation.instance.flag));
 		Assert.False(PlayerPrefs.HasKey("CountryCode"));
+		TcpListener page = Page("<html>Rate limit exceeded</html>");
+		cd.LocateNow();
+		EngineHost.RunSeconds(3);
+		page.Stop();
+		Assert.Equal(("XX", true, false), (cd.countryCode, cd.done, cd.success));
 	}
 
 	[Fact] // Job 10: player and enemy flags on the map knobs
