@@ -351,13 +351,17 @@ public class AndroidAdsManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Registered for both interstitials. It always reloads the plain interstitial.
+	/// Registered for both interstitials. It reloads the one that closed.
 	/// </summary>
 	public void HandleInterstitialClosed(object sender, EventArgs args)
 	{
 		MonoBehaviour.print("HandleInterstitialClosed event received");
 		IsInterstisialsAdReady = false;
-		RequestInterstitial ();
+		if (sender == videoInterstitial) {
+			RequestVideoInterstitial ();
+		} else {
+			RequestInterstitial ();
+		}
 	}
 	
 	public void HandleInterstitialLeftApplication(object sender, EventArgs args)

@@ -97,8 +97,8 @@ public class ServicesTests : ServiceTest
 		Assert.Equal(10, PlayerData.coins);
 	}
 
-	// Job 16: the rewarded video loaded in a splash; in the Garage: banner, interstitial, video interstitial,
-	// then its fallback to the rewarded video paying once.
+	// Job 16: the rewarded video loaded in a splash; in the Garage: banner, interstitial, video interstitial
+	// (reloaded when closed), then, with none loaded, its fallback to the rewarded video paying once.
 	[Fact]
 	public void Ads_GarageFlowPaysRewardedVideoAndRemovalStopsAds()
 	{
@@ -113,8 +113,10 @@ public class ServicesTests : ServiceTest
 		Assert.True(ads.bannerView.IsVisible && garage.showAdsButton.activeSelf);
 		ads.ShowInterstitial();
 		ads.ShowVideoInterstitial();
-		Assert.True(Count("shown: YOUR_INTERSTITIAL") == 1 && Count("shown: YOUR_VIDEO_INTERSTITIAL") == 1);
+		ads.ShowVideoInterstitial();
+		Assert.True(Count("shown: YOUR_INTERSTITIAL") == 1 && Count("shown: YOUR_VIDEO_INTERSTITIAL") == 2);
 		Assert.Equal(0, PlayerData.coins);
+		ads.videoInterstitial = new GoogleMobileAds.Api.InterstitialAd("unfilled");
 		ads.ShowVideoInterstitial();
 		Assert.Equal(400, PlayerPrefs.GetInt("Cash"));
 		Assert.True(Count("rewarded video shown") == 1 && garage.showAdsButton.activeSelf);
