@@ -40,14 +40,9 @@ public class GarageManager : MonoBehaviour
 		}
 	}
 
-	// A newly unlocked vehicle starts with its five upgrade slots at 0, as LoadLocalData reads them.
 	public void UnlockCar(VehicleType type)
 	{
 		PlayerData.SetUnlockedVehicle((int)type);
-		if(PlayerData.upgradeLevel[(int)type] == null)
-		{
-			PlayerData.UpdateUpgradeLevel((int)type, new int[5]);
-		}
 	}
 
 	// Coin packs end in "<amount>coins"; vehicle products end in the vehicle's name.

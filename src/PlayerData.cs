@@ -402,6 +402,9 @@ public class PlayerData : MonoBehaviour
 	public static void SetUnlockedVehicle(int index){
 		unlockedVehicle[index] = true;
 		PlayerPrefs.SetInt("Unlocked" + index, 1);
+		if(upgradeLevel[index] == null){
+			upgradeLevel[index] = new int[5];
+		}
 	}
 	public static void SetUnlockedLevel(int index){
 		unlockedLevel[index] = true;

@@ -68,6 +68,7 @@ public class BootAndDataTests : ServiceTest
 		GooglePlayConnection.Instance.Connect();
 		PlayerData.SetCoins(1000000);
 		PlayerData.SetUnlockedVehicle(1);
+		PlayerData.SetUpgradeLevel(1, new[] { 5, 4, 3, 2, 1 });
 		PlayerData.SetUnlockedLevel(1);
 		PlayerData.SetCurrentEnemy(1, 4);
 		PlayerData.SetCurrentGhost(1, 2);
