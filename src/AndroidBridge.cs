@@ -6,6 +6,7 @@ public class AndroidBridge
 	{
 		AndroidJavaClass java_class = new AndroidJavaClass("com.sylanor.androidbridge.Bridge");
 		int num = java_class.CallStatic<int>("TrackPlaySession", new object[0]);
+		java_class.Dispose();
 		Debug.Log("TrackPlaySession : " + num);
 		return num;
 	}
@@ -14,6 +15,7 @@ public class AndroidBridge
 	{
 		AndroidJavaClass java_class = new AndroidJavaClass("com.sylanor.androidbridge.Bridge");
 		int num = java_class.CallStatic<int>("StopTrackPlaySession", new object[0]);
+		java_class.Dispose();
 		Debug.Log("StopTrackPlaySession : " + num);
 		return num;
 	}

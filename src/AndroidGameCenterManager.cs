@@ -349,6 +349,7 @@ public class AndroidGameCenterManager : MonoBehaviour
 	public void ShowAchievement(){
 		// Subscribes only the logging listener, so the sync in OnAchievementsLoaded does not run
 		// from this call.
+		GooglePlayManager.ActionAchievementsLoaded -= OnAchievmnetsLoadedInfoListner;
 		GooglePlayManager.ActionAchievementsLoaded += OnAchievmnetsLoadedInfoListner;
 		Singleton<GooglePlayManager>.Instance.LoadAchievements();//load achievements and add listener.
 		Singleton<GooglePlayManager>.Instance.ShowAchievementsUI();//also loads achievements but doesn't require listener.

@@ -316,7 +316,7 @@ public class Ghost : MonoBehaviour {
 			return;
 		float wheelRot = Mathf.Lerp(loadedGhostingData.wheelRotZ[indexCheck], loadedGhostingData.wheelRotZ[indexCheck+1],scalar);
 		rearWheel.eulerAngles = new Vector3(rearWheel.eulerAngles.x, rearWheel.eulerAngles.y, wheelRot);
-		frontWheel.eulerAngles = new Vector3(rearWheel.eulerAngles.x, rearWheel.eulerAngles.y, wheelRot);
+		frontWheel.eulerAngles = new Vector3(frontWheel.eulerAngles.x, frontWheel.eulerAngles.y, wheelRot);
 
 	}
 

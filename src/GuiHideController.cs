@@ -146,8 +146,7 @@ public class GuiHideController : MonoBehaviour
 
 	void OnDestroy()
 	{
-		// This empties the registry for every controller, not just this object's entry.
-		hideGuiDict.Clear();
+		hideGuiDict.Remove(gameObject.name);
 	}
 
 	// Set the showing position
