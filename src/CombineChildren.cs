@@ -10,64 +10,64 @@ public class CombineChildren : MonoBehaviour
 	private void Awake()
 	{
 		Component[] componentsInChildren = GetComponentsInChildren(typeof(MeshFilter));
-		Matrix4x4 worldToLocalMatrix = base.transform.worldToLocalMatrix;
+		Matrix4x4 worldToLocalMatrix = transform.worldToLocalMatrix;
 		Hashtable hashtable = new Hashtable();
 		for (int i = 0; i < componentsInChildren.Length; i++)
 		{
 			MeshFilter meshFilter = (MeshFilter)componentsInChildren[i];
-			Renderer renderer = componentsInChildren[i].renderer;
-			MeshCombineUtility.MeshInstance item = default(MeshCombineUtility.MeshInstance);
-			item.mesh = meshFilter.sharedMesh;
-			if (renderer != null && renderer.enabled && item.mesh != null)
+			Renderer childRenderer = componentsInChildren[i].renderer;
+			MeshCombineUtility.MeshInstance instance = default(MeshCombineUtility.MeshInstance);
+			instance.mesh = meshFilter.sharedMesh;
+			if (childRenderer != null && childRenderer.enabled && instance.mesh != null)
 			{
-				item.transform = worldToLocalMatrix * meshFilter.transform.localToWorldMatrix;
-				Material[] sharedMaterials = renderer.sharedMaterials;
+				instance.transform = worldToLocalMatrix * meshFilter.transform.localToWorldMatrix;
+				Material[] sharedMaterials = childRenderer.sharedMaterials;
 				for (int j = 0; j < sharedMaterials.Length; j++)
 				{
-					item.subMeshIndex = Math.Min(j, item.mesh.subMeshCount - 1);
-					ArrayList arrayList = (ArrayList)hashtable[sharedMaterials[j]];
-					if (arrayList != null)
+					instance.subMeshIndex = Math.Min(j, instance.mesh.subMeshCount - 1);
+					ArrayList instances = (ArrayList)hashtable[sharedMaterials[j]];
+					if (instances != null)
 					{
-						arrayList.Add(item);
+						instances.Add(instance);
 						continue;
 					}
-					arrayList = new ArrayList();
-					arrayList.Add(item);
-					hashtable.Add(sharedMaterials[j], arrayList);
+					instances = new ArrayList();
+					instances.Add(instance);
+					hashtable.Add(sharedMaterials[j], instances);
 				}
-				renderer.enabled = false;
+				childRenderer.enabled = false;
 			}
 		}
-		foreach (DictionaryEntry item2 in hashtable)
+		foreach (DictionaryEntry entry in hashtable)
 		{
-			ArrayList arrayList2 = (ArrayList)item2.Value;
-			MeshCombineUtility.MeshInstance[] combines = (MeshCombineUtility.MeshInstance[])arrayList2.ToArray(typeof(MeshCombineUtility.MeshInstance));
+			ArrayList materialInstances = (ArrayList)entry.Value;
+			MeshCombineUtility.MeshInstance[] combines = (MeshCombineUtility.MeshInstance[])materialInstances.ToArray(typeof(MeshCombineUtility.MeshInstance));
 			if (hashtable.Count == 1)
 			{
 				if (GetComponent(typeof(MeshFilter)) == null)
 				{
-					base.gameObject.AddComponent(typeof(MeshFilter));
+					gameObject.AddComponent(typeof(MeshFilter));
 				}
 				if (!GetComponent("MeshRenderer"))
 				{
-					base.gameObject.AddComponent("MeshRenderer");
+					gameObject.AddComponent("MeshRenderer");
 				}
-				MeshFilter meshFilter2 = (MeshFilter)GetComponent(typeof(MeshFilter));
-				meshFilter2.mesh = MeshCombineUtility.Combine(combines, generateTriangleStrips);
-				base.renderer.material = (Material)item2.Key;
-				base.renderer.enabled = true;
+				MeshFilter ownFilter = (MeshFilter)GetComponent(typeof(MeshFilter));
+				ownFilter.mesh = MeshCombineUtility.Combine(combines, generateTriangleStrips);
+				renderer.material = (Material)entry.Key;
+				renderer.enabled = true;
 				continue;
 			}
-			GameObject gameObject = new GameObject("Combined mesh");
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localRotation = Quaternion.identity;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.AddComponent(typeof(MeshFilter));
-			gameObject.AddComponent("MeshRenderer");
-			gameObject.renderer.material = (Material)item2.Key;
-			MeshFilter meshFilter3 = (MeshFilter)gameObject.GetComponent(typeof(MeshFilter));
-			meshFilter3.mesh = MeshCombineUtility.Combine(combines, generateTriangleStrips);
+			GameObject combined = new GameObject("Combined mesh");
+			combined.transform.parent = transform;
+			combined.transform.localScale = Vector3.one;
+			combined.transform.localRotation = Quaternion.identity;
+			combined.transform.localPosition = Vector3.zero;
+			combined.AddComponent(typeof(MeshFilter));
+			combined.AddComponent("MeshRenderer");
+			combined.renderer.material = (Material)entry.Key;
+			MeshFilter combinedFilter = (MeshFilter)combined.GetComponent(typeof(MeshFilter));
+			combinedFilter.mesh = MeshCombineUtility.Combine(combines, generateTriangleStrips);
 		}
 	}
 }

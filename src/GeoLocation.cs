@@ -19,8 +19,8 @@ public class GeoLocation : MonoBehaviour
 
 	private void Awake()
 	{
-		instance = base.gameObject.GetComponent<GeoLocation>();
-		UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+		instance = GetComponent<GeoLocation>();
+		DontDestroyOnLoad(gameObject);
 	}
 
 	private void Start()

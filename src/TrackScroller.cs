@@ -16,9 +16,9 @@ public class TrackScroller : MonoBehaviour
 	{
 		uvOffset += new Vector2(wheelReference.angularVelocity.x * 0.001f, 0f);
 		Debug.Log("WheelVelo : " + wheelReference.angularVelocity);
-		if (base.renderer.enabled)
+		if (renderer.enabled)
 		{
-			base.renderer.materials[materialIndex].SetTextureOffset(textureName, uvOffset);
+			renderer.materials[materialIndex].SetTextureOffset(textureName, uvOffset);
 		}
 	}
 }
