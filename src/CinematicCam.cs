@@ -13,7 +13,7 @@ public class CinematicCam : MonoBehaviour {
 		
 		// carIdx is taken as a VehicleType value.
 		VehicleType type = (VehicleType)GameManager.instance.GetMotorcyleController().carIdx;
-		float tiltAnim = 3f;
+		float cameraDistance = 3f;
 		
 		switch (type){
 			
@@ -21,14 +21,14 @@ public class CinematicCam : MonoBehaviour {
 			case VehicleType.TowTruck:
 			case VehicleType.SwampBuggy:
 				// These three types put the camera at local z 5 instead of 3.
-				tiltAnim = 5f;
+				cameraDistance = 5f;
 				break;
 			default:
 				break;
 			
 		}
 		
-		this.transform.localPosition = new Vector3(0,0.5f,tiltAnim);
+		this.transform.localPosition = new Vector3(0,0.5f,cameraDistance);
 		this.transform.localEulerAngles = new Vector3(0,180,0);
 		// ignoretimescale lets the sweep run whatever Time.timeScale is, and Done sets it back to
 		// 1. oncomplete calls ChangeTarget by name, so renaming that method breaks the chain.
@@ -50,14 +50,14 @@ public class CinematicCam : MonoBehaviour {
 		GameManager.instance.PlayFX("countdown");
 		
 		VehicleType type = (VehicleType)Ghost.instance.GetGhostType();
-		float tiltAnim = 3f;
+		float cameraDistance = 3f;
 		
 		switch (type){
 			
 			case VehicleType.Worminator:
 			case VehicleType.TowTruck:
 			case VehicleType.SwampBuggy:
-				tiltAnim = 5f;
+				cameraDistance = 5f;
 				break;
 			default:
 				break;
@@ -65,7 +65,7 @@ public class CinematicCam : MonoBehaviour {
 		}
 		
 		// The second shot uses the ghost's vehicle type and sits 4 units to the left of the first.
-		this.transform.localPosition = new Vector3(-4,0.5f,tiltAnim);
+		this.transform.localPosition = new Vector3(-4,0.5f,cameraDistance);
 		
 		iTween.MoveTo(gameObject, iTween.Hash("y", 2.5f,
 									"time", 1f,

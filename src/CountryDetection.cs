@@ -187,7 +187,7 @@ public class CountryDetection : MonoBehaviour
 		}
 		int startIndex;
 		int endIndex;
-		string country;
+		string latitudeText;
 
 		if (request.error != null)
 					Debug.Log(request.error);
@@ -217,8 +217,8 @@ public class CountryDetection : MonoBehaviour
 			// "latitude" is 8 chars plus 3 for the quote, colon and quote.
 			startIndex = request.text.IndexOf("latitude") + 8 + 3;
 			endIndex = request.text.IndexOf(',', startIndex) - 1;
-			country = request.text.Substring(startIndex, endIndex-startIndex);
-			if (!float.TryParse(country,
+			latitudeText = request.text.Substring(startIndex, endIndex-startIndex);
+			if (!float.TryParse(latitudeText,
 			                    NumberStyles.Any,
 			                    CultureInfo.InvariantCulture,
 			                    out lat))

@@ -19,11 +19,11 @@ public class GamePlayButtonsController : MonoBehaviour, IToggledGui {
 			{
 				// Awake is called by hand so the found object registers itself even before Unity
 				// has woken it.
-				GamePlayButtonsController go = FindObjectOfType( typeof( GamePlayButtonsController ) ) as GamePlayButtonsController;
-				if( go != null )
-					go.Awake();
+				GamePlayButtonsController found = FindObjectOfType( typeof( GamePlayButtonsController ) ) as GamePlayButtonsController;
+				if( found != null )
+					found.Awake();
 				
-				s_Instance = go;
+				s_Instance = found;
 				if( s_Instance == null && (Application.isEditor) )
 				{
 					Debug.LogError( "Could not locate a GamePlayButtonsController object."
@@ -39,11 +39,11 @@ public class GamePlayButtonsController : MonoBehaviour, IToggledGui {
 	{
 		if ( s_Instance == null )
 		{
-			GamePlayButtonsController go = FindObjectOfType(typeof(GamePlayButtonsController)) as GamePlayButtonsController;
-			if ( go != null ) 
-				go.Awake();
+			GamePlayButtonsController found = FindObjectOfType(typeof(GamePlayButtonsController)) as GamePlayButtonsController;
+			if ( found != null ) 
+				found.Awake();
 			
-			s_Instance = go;
+			s_Instance = found;
 		}
 		
 		return s_Instance != null;

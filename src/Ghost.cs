@@ -170,10 +170,10 @@ public class Ghost : MonoBehaviour {
 
 			Debug.Log("Writing to Disk : "+idx);
 			yield return new WaitForSeconds(1f);
-			BinaryFormatter bf1 = new BinaryFormatter ();
-			FileStream file1 = File.Create (Application.persistentDataPath +"/ghost"+idx+".txt");
-			bf1.Serialize (file1, ghostingDataBuffer[idx]);
-			file1.Close ();
+			BinaryFormatter bf = new BinaryFormatter ();
+			FileStream file = File.Create (Application.persistentDataPath +"/ghost"+idx+".txt");
+			bf.Serialize (file, ghostingDataBuffer[idx]);
+			file.Close ();
 			Debug.Log("Write to Disk Done : "+idx);
 
 	}

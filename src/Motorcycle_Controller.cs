@@ -171,7 +171,7 @@ public class Motorcycle_Controller : MonoBehaviour
 		
 		defaultTorque = driveTorque;
 		defaultFrontFriction = frontWheels[0].collider.material.staticFriction;
-		defaultRearFriction = (rearWheels[0]).collider.material.staticFriction;
+		defaultRearFriction = rearWheels[0].collider.material.staticFriction;
 		
 		Debug.Log("FRICTION : " + defaultRearFriction + " | " + defaultFrontFriction);
 		
@@ -350,7 +350,7 @@ public class Motorcycle_Controller : MonoBehaviour
 	{
 		// In the tutorial the level reloads, but the rest of this method still runs for the
 		// current frame.
-		if((UnityEngine.Application.loadedLevelName) == "Tutorial")
+		if(Application.loadedLevelName == "Tutorial")
 		{
 			Application.LoadLevel("Tutorial");
 		}
@@ -705,18 +705,18 @@ public class Motorcycle_Controller : MonoBehaviour
 				Invoke("ResetLaugh", 10f);
 			}
 			#endregion
-			// This flag is true when no GroundDetect reports contact, so it means airborne; an
-			// empty groundDetect array makes the vehicle count as always in the air.
-			bool isGroundRaycast = true;
+			// True when no GroundDetect reports contact; an empty groundDetect array makes the
+			// vehicle count as always in the air.
+			bool isAirborne = true;
 			foreach(GroundDetect g in groundDetect)
 			{
 				if(g.onGround)
-					isGroundRaycast = false;
+					isAirborne = false;
 			}
 			
-			isGround = !isGroundRaycast;
+			isGround = !isAirborne;
 			
-			if(isGroundRaycast)
+			if(isAirborne)
 			{
 				inAir = true;
 				onAirTime += 1.0f * Time.deltaTime;

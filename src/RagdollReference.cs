@@ -18,10 +18,10 @@ public class RagdollReference : MonoBehaviour
 		}
 	}
 	public void ActivateVehicleRigidbody(){
-		foreach(Rigidbody col in vehicleRigidbodies){						
-			col.isKinematic = false;
-			col.rigidbody.velocity = Vector3.zero;
-			col.AddForce(0,200,0,ForceMode.Impulse);
+		foreach(Rigidbody vehicleRigidbody in vehicleRigidbodies){						
+			vehicleRigidbody.isKinematic = false;
+			vehicleRigidbody.velocity = Vector3.zero;
+			vehicleRigidbody.AddForce(0,200,0,ForceMode.Impulse);
 		}
 	}
 }
