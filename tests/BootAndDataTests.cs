@@ -16,7 +16,7 @@ public class BootAndDataTests : ServiceTest
 		try { run(); } finally { EngineHost.LevelLoaded -= onLevel; }
 	}
 
-	// Job 1: studio splash (progress, store, ads, fade) -> "Splash" -> sign-in -> "Tutorial"; "Garage" on the next start.
+	// Studio splash (progress, store, ads, fade) -> "Splash" -> sign-in -> "Tutorial"; "Garage" on the next start.
 	[Fact]
 	public void Boot_ReachesTutorialThenGarageWithProgressKept() => Boot(() =>
 	{
@@ -41,7 +41,7 @@ public class BootAndDataTests : ServiceTest
 		Assert.False(Logged("Exception"));
 	});
 
-	// Job 1: taps skip both splashes; a remembered sign-in cancel skips sign-in; removed ads start no banner.
+	// Taps skip both splashes; a remembered sign-in cancel skips sign-in; removed ads start no banner.
 	[Fact]
 	public void Boot_TapsSkipAndRememberedCancelAndRemovedAdsAreHonoured() => Boot(() =>
 	{
@@ -59,7 +59,7 @@ public class BootAndDataTests : ServiceTest
 		Assert.Null(AndroidAdsManager.instance.bannerView);
 	});
 
-	// Job 14: defaults, Set* values kept in PlayerPrefs over a restart, the millionaire unlock, ghost bytes kept.
+	// Defaults, Set* values kept in PlayerPrefs over a restart, the millionaire unlock, ghost bytes kept.
 	[Fact]
 	public void PlayerData_DefaultsAndSetValuesSurviveRestart()
 	{
@@ -84,7 +84,7 @@ public class BootAndDataTests : ServiceTest
 		Assert.Equal(new[] { 1, 2, 3, 4, 5 }, PlayerData.upgradeLevel[1]);
 	}
 
-	// Job 14: a cloud snapshot restored on another device is read back after a restart, ghost file included.
+	// A cloud snapshot restored on another device is read back after a restart, ghost file included.
 	[Fact]
 	public void PlayerData_SnapshotRestoresEveryValueAfterRestart()
 	{
@@ -116,7 +116,7 @@ public class BootAndDataTests : ServiceTest
 		Assert.Equal(File.ReadAllBytes(dataPath + ghost), File.ReadAllBytes(Application.persistentDataPath + ghost));
 	}
 
-	// Job 14: iCloud upload as floats and byte arrays that convert back; upgrades of unlocked vehicles only.
+	// iCloud upload as floats and byte arrays that convert back; upgrades of unlocked vehicles only.
 	[Fact]
 	public void PlayerData_UploadsToICloudInConvertibleBytes()
 	{

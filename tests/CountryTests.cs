@@ -55,7 +55,7 @@ public class CountryTests : EngineTest, IDisposable
 		});
 	}
 
-	[Fact] // Job 10: by IP through the geolocation replacement, then "uk" typed over the flag reads as GB
+	[Fact] // By IP through the geolocation replacement, then "uk" typed over the flag reads as GB
 	public void Country_ByIpThenTypedCode()
 	{
 		Serve();
@@ -80,7 +80,7 @@ public class CountryTests : EngineTest, IDisposable
 		Assert.False(d.loadingIndicator.on);
 	}
 
-	[Fact] // Job 10: a located code is saved; a saved code is used instead of the IP lookup
+	[Fact] // A located code is saved; a saved code is used instead of the IP lookup
 	public void Country_SavedCode()
 	{
 		Serve();
@@ -92,7 +92,7 @@ public class CountryTests : EngineTest, IDisposable
 		Assert.Equal(("FR", "France", "Europe", true), (cd.countryCode, cd.countryName, cd.continentName, cd.success));
 	}
 
-	[Fact] // Job 10: an address outside the ranges, or a page without the keys, is "XX", shown as unknown and never saved
+	[Fact] // An address outside the ranges, or a page without the keys, is "XX", shown as unknown and never saved
 	public void Country_UnknownIsXX()
 	{
 		Directory.CreateDirectory(dataPath);
@@ -112,7 +112,7 @@ public class CountryTests : EngineTest, IDisposable
 		Assert.Equal(("XX", true, false), (cd.countryCode, cd.done, cd.success));
 	}
 
-	[Fact] // Job 10: player and enemy flags on the map knobs
+	[Fact] // Player and enemy flags on the map knobs
 	public void GeoLocation_FlagsFollowKnobs()
 	{
 		GeoLocation geo = Geo();

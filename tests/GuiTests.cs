@@ -60,7 +60,7 @@ public class GuiTests : EngineTest
 		return g;
 	}
 
-	[Fact] // Job 11: the loading spinner draws at its offset through ScreenCtrl while on, not when hidden
+	[Fact] // The loading spinner draws at its offset through ScreenCtrl while on, not when hidden
 	public void LoadingSpinner_DrawsOnlyWhenOn()
 	{
 		SetScreen(0);
@@ -76,7 +76,7 @@ public class GuiTests : EngineTest
 		Assert.Empty(GUI.calls);
 	}
 
-	[Fact] // Job 11: 320 dpi picks the x2 level; scaled rects per corner; input aligned through the matrix
+	[Fact] // 320 dpi picks the x2 level; scaled rects per corner; input aligned through the matrix
 	public void ScreenCtrl_DensityRectsAndInput()
 	{
 		SetScreen(320);
@@ -92,7 +92,7 @@ public class GuiTests : EngineTest
 		Assert.Equal(new Vector2(20, -280), s.AlignInput(new Vector2(500, 600)));
 	}
 
-	[Fact] // Job 11: narrow orthographic GUI cameras are rescaled to the normal width, others untouched
+	[Fact] // Narrow orthographic GUI cameras are rescaled to the normal width, others untouched
 	public void GuiCameraRescale_NarrowOrthoOnly()
 	{
 		Camera narrow = Cam(4f / 3), wide = Cam(16f / 9), persp = Cam(4f / 3, false);
@@ -102,7 +102,7 @@ public class GuiTests : EngineTest
 		Assert.Equal((5f, 5f), (wide.orthographicSize, persp.orthographicSize));
 	}
 
-	[Fact] // Job 12: anchors place the element at the screen edge less half its largest sprite
+	[Fact] // Anchors place the element at the screen edge less half its largest sprite
 	public void GuiScreenReposition_Anchors()
 	{
 		GuiScene();
@@ -115,7 +115,7 @@ public class GuiTests : EngineTest
 		Assert.Equal(Vector3.zero, Gui("Stay", P.TOP_LEFT, r => r.setPositionAtStart = false).transform.position);
 	}
 
-	[Fact] // Job 12: hide positions per direction, closest side/corner, NONE, and outside the screen frame
+	[Fact] // Hide positions per direction, closest side/corner, NONE, and outside the screen frame
 	public void GuiScreenReposition_HideDirections()
 	{
 		GuiScene();
@@ -133,7 +133,7 @@ public class GuiTests : EngineTest
 		Assert.Equal(new Vector3(-626, 452, 3), c.GetHidePosition(D.TOP));
 	}
 
-	[Fact] // Job 12: hide/show tweens reach their positions; the after-calls run on the given script after the timeout
+	[Fact] // Hide/show tweens reach their positions; the after-calls run on the given script after the timeout
 	public void GuiHide_TweensAndAfterCalls()
 	{
 		GuiScene();
@@ -158,7 +158,7 @@ public class GuiTests : EngineTest
 		Assert.Equal((new Vector3(-376, 432, 0), false, 1, 1), (g.transform.position, h.Hide, p.hidden, p.shown));
 	}
 
-	[Fact] // Job 12: INSTANT hides at once without a tween and runs its after-call; hideAtStart hides on the first update
+	[Fact] // INSTANT hides at once without a tween and runs its after-call; hideAtStart hides on the first update
 	public void GuiHide_InstantAndAtStart()
 	{
 		GuiScene();
@@ -200,7 +200,7 @@ public class GuiTests : EngineTest
 		});
 	}
 
-	[Fact] // Job 13: the buttons start disabled; once activated, pressing and releasing them drives GameInput
+	[Fact] // The buttons start disabled; once activated, pressing and releasing them drives GameInput
 	public void GameplayButtons_DriveInput()
 	{
 		MoveButtonController m = Buttons().moveButtonFrame;
@@ -223,7 +223,7 @@ public class GuiTests : EngineTest
 		}
 	}
 
-	[Fact] // Job 13: show, enable and resize act on all three frames
+	[Fact] // Show, enable and resize act on all three frames
 	public void GameplayButtons_ShowEnableResize()
 	{
 		GamePlayButtonsController c = Buttons();
@@ -253,7 +253,7 @@ public class GuiTests : EngineTest
 		return r;
 	}
 
-	[Fact] // Job 20: children sharing one material are merged into one mesh on the parent
+	[Fact] // Children sharing one material are merged into one mesh on the parent
 	public void CombineChildren_OneMaterial()
 	{
 		Material mat = new Material();
@@ -271,7 +271,7 @@ public class GuiTests : EngineTest
 		Assert.Same(mat, c.renderer.sharedMaterial);
 	}
 
-	[Fact] // Job 20: two materials give one "Combined mesh" child per material
+	[Fact] // Two materials give one "Combined mesh" child per material
 	public void CombineChildren_TwoMaterials()
 	{
 		Material m1 = new Material(), m2 = new Material();
@@ -286,7 +286,7 @@ public class GuiTests : EngineTest
 		Assert.Null(c.GetComponent<MeshFilter>());
 	}
 
-	[Fact] // Job 21: the track texture scrolls with the wheel's spin, not while the renderer is off
+	[Fact] // The track texture scrolls with the wheel's spin, not while the renderer is off
 	public void TrackScroller_ScrollsWithWheel()
 	{
 		Rigidbody wheel = new GameObject("Wheel").AddComponent<Rigidbody>();

@@ -7,7 +7,7 @@ using Obj = UnityEngine.Object;
 
 public class RaceTests : EngineTest
 {
-	// Job 6: record a run, save it, race it as own ghost: replayed between samples, its end checks the loss.
+	// Record a run, save it, race it as own ghost: replayed between samples, its end checks the loss.
 	[Fact]
 	public void GhostRecordsSavesAndReplaysTheRun()
 	{
@@ -48,7 +48,7 @@ public class RaceTests : EngineTest
 		Assert.False(g.IsGhostDead());
 	}
 
-	// Job 6: a bot's ghost from its TextAsset; its end in a battle kills it (ragdoll, knob) while the player is behind.
+	// A bot's ghost from its TextAsset; its end in a battle kills it (ragdoll, knob) while the player is behind.
 	[Fact]
 	public void BotGhostEndInABattleKillsTheGhost()
 	{
@@ -73,7 +73,7 @@ public class RaceTests : EngineTest
 		Assert.False(gm.GUIList.trophy.activeSelf);
 	}
 
-	// Jobs 6, 7: a ghost without vehicle replays its run to the end, is marked out and hides the knob.
+	// A ghost without vehicle replays its run to the end, is marked out and hides the knob.
 	[Fact]
 	public void GhostWithoutVehicleReplaysToItsEnd()
 	{
@@ -91,7 +91,7 @@ public class RaceTests : EngineTest
 		Assert.False(Logged("Exception"));
 	}
 
-	// Job 6: bytes of a ghost received are kept and written to disk a second later (the buffer mend).
+	// Bytes of a ghost received are kept and written to disk a second later.
 	[Fact]
 	public void ReceivedGhostBytesAreWrittenToDisk()
 	{
@@ -107,7 +107,7 @@ public class RaceTests : EngineTest
 		Assert.Equal(new[] { 4f, 77f }, new[] { back.vehicleType, back.bodyPosX[0] });
 	}
 
-	// Job 7: a random bot is one of enemies 0..6 and carries that enemy's ghost data.
+	// A random bot is one of enemies 0..6 and carries that enemy's ghost data.
 	[Fact]
 	public void RandomBotIsOneOfTheFirstSevenEnemies()
 	{
@@ -124,7 +124,7 @@ public class RaceTests : EngineTest
 		Assert.Equal(Enumerable.Range(0, 7), picked);
 	}
 
-	// Job 7: a tiered enemy takes its bot ghost data only in a bot battle below tier 8.
+	// A tiered enemy takes its bot ghost data only in a bot battle below tier 8.
 	[Fact]
 	public void EnemyTakesBotGhostDataOnlyInABotBattleBelowTier8()
 	{
@@ -142,7 +142,7 @@ public class RaceTests : EngineTest
 		Assert.Null(Load(false, false, 3));
 	}
 
-	// Job 7: placement, idle animation by vehicle kind, frozen driver, a ghost without vehicle, one manager.
+	// Placement, idle animation by vehicle kind, frozen driver, a ghost without vehicle, one manager.
 	[Fact]
 	public void SpawnedVehicleIsPlacedWithAFrozenIdleDriver()
 	{
@@ -166,7 +166,7 @@ public class RaceTests : EngineTest
 		Assert.Same(m, EnemyManager.instance);
 	}
 
-	// Job 25: the marker starts on the intro camera with the HUD hidden; main camera, follow, skybox.
+	// The marker starts on the intro camera with the HUD hidden; main camera, follow, skybox.
 	[Fact]
 	public void CamMarkerSwapsIntroAndMainCameraWithTheHud()
 	{
@@ -185,7 +185,7 @@ public class RaceTests : EngineTest
 		Assert.Same(mat, sky.material);
 	}
 
-	// Job 26: bridge and barks respawn from Resources in place, diamonds hide, clean-up removes the respawned.
+	// Bridge and barks respawn from Resources in place, diamonds hide, clean-up removes the respawned.
 	[Fact]
 	public void TrackModuleRespawnsBridgeAndBarksAndCleansUp()
 	{
@@ -218,7 +218,7 @@ public class RaceTests : EngineTest
 		Assert.Equal(3, track.childCount);
 	}
 
-	// Job 26: coins become solid with the pickup box size.
+	// Coins become solid with the pickup box size.
 	[Fact]
 	public void CoinColliderBecomesSolid()
 	{
@@ -229,7 +229,7 @@ public class RaceTests : EngineTest
 		Assert.Equal(new Vector3(0.55f, 0.15f, 0.55f), box.size);
 	}
 
-	// Job 8: a battle: opponent and its ghost, intro sweep while time stands, start, finish keeping coins, distance and ghost.
+	// A battle: opponent and its ghost, intro sweep while time stands, start, finish keeping coins, distance and ghost.
 	[Fact]
 	public void BattleRaceSweepsStartsAndFinishes()
 	{
@@ -263,7 +263,7 @@ public class RaceTests : EngineTest
 		Assert.Equal(new[] { 2f, 42f }, new[] { saved.vehicleType, saved.bodyPosX.Last() });
 	}
 
-	// Job 8: a battle against the own ghost spawns the saved run's vehicle, replays the saved file, sweeps to it.
+	// A battle against the own ghost spawns the saved run's vehicle, replays the saved file, sweeps to it.
 	[Fact]
 	public void OwnGhostBattleLoadsTheSavedRun()
 	{
@@ -277,7 +277,7 @@ public class RaceTests : EngineTest
 		Assert.Equal(5f, r.game.cinematicCam.transform.localPosition.z);
 	}
 
-	// Jobs 8, 13: outside a battle the race starts after every object of the scene has started (the GameManager
+	// Outside a battle the race starts after every object of the scene has started (the GameManager
 	// first here): main camera and HUD on, buttons on, the forward button drives the rear wheel; a rewarded
 	// video loaded before shows the watch-ad button.
 	[Fact]
@@ -296,7 +296,7 @@ public class RaceTests : EngineTest
 		Assert.False(Logged("Exception"));
 	}
 
-	// Job 8: a worse distance keeps the best; a second finish counts nothing.
+	// A worse distance keeps the best; a second finish counts nothing.
 	[Fact]
 	public void FinishKeepsTheBetterDistanceAndCountsOnce()
 	{
@@ -309,7 +309,7 @@ public class RaceTests : EngineTest
 		Assert.Equal(new[] { 100, 0, 1, 1000 }, new[] { PlayerData.highscoreLevel[0], PlayerPrefs.GetInt("Distance0"), Database.playCount, PlayerData.coins });
 	}
 
-	// Job 9: the four RPCs by name: the remote vehicle, the intro sweep, the flag, the loss.
+	// The four RPCs by name: the remote vehicle, the intro sweep, the flag, the loss.
 	[Fact]
 	public void NetworkRpcsDriveTheRace()
 	{
@@ -330,7 +330,7 @@ public class RaceTests : EngineTest
 		Assert.True(r.gui.finishBG.gameObject.activeSelf);
 	}
 
-	// Job 9: position and rotation sync (x offset -4), the ghost observes the remote, a remote death behind the player.
+	// Position and rotation sync (x offset -4), the ghost observes the remote, a remote death behind the player.
 	[Fact]
 	public void NetworkMovementSyncsAndReportsDeath()
 	{
@@ -360,7 +360,7 @@ public class RaceTests : EngineTest
 		Assert.True(r.gui.trophy.activeSelf);
 	}
 
-	// Job 9: the player's crash goes out in the local stream; a remote death is ignored once the player is
+	// The player's crash goes out in the local stream; a remote death is ignored once the player is
 	// out, and beats the player ahead at once.
 	[Fact]
 	public void CrashIsSentAndRemoteDeathAheadBeatsAtOnce()

@@ -25,7 +25,7 @@ public class RideTests : EngineTest
 	static bool Unlocked(string id) => GooglePlayManager.Instance.Achievements.Exists(a => a.Id == id && a.State == GPAchievementState.STATE_UNLOCKED);
 	AudioSource Fx(string n) => (AudioSource)typeof(GuiList).GetField(n + "FX").GetValue(r.gui);
 
-	[Fact] // Job 2: keyboard throttle spins the rear wheel up, brake turns it back; the front wheel is not driven
+	[Fact] // Keyboard throttle spins the rear wheel up, brake turns it back; the front wheel is not driven
 	public void Throttle_and_brake_drive_the_rear_wheel()
 	{
 		Ride(); Ground(true);
@@ -37,7 +37,7 @@ public class RideTests : EngineTest
 		Assert.True(r.rear.angularVelocity.x < spun - 5f);
 	}
 
-	[Fact] // Job 2: the drive type picks the driven wheels; spin is capped at the drive limits; no fuel, no drive
+	[Fact] // The drive type picks the driven wheels; spin is capped at the drive limits; no fuel, no drive
 	public void Drive_type_limits_and_fuel()
 	{
 		foreach (var (type, rear, front) in new[] { (Motorcycle_Controller.eWheelDriveType.FRONT_WD, false, true), (Motorcycle_Controller.eWheelDriveType.FOUR_WD, true, true) })
@@ -55,7 +55,7 @@ public class RideTests : EngineTest
 		Assert.True(r.rear.angularVelocity.x < -39f);
 	}
 
-	[Fact] // Job 2: in the air throttle, brake and tilt turn the body as the control scheme says; on the ground they don't
+	[Fact] // In the air throttle, brake and tilt turn the body as the control scheme says; on the ground they don't
 	public void Body_turns_in_the_air_by_control_scheme()
 	{
 		Ride();
@@ -72,7 +72,7 @@ public class RideTests : EngineTest
 		Assert.Equal(0, Spin(CONTROL.BUTTON, 1, -1));
 	}
 
-	[Fact] // Job 2: under ACCELERO a tilt beyond ±0.2 turns the body in the air once started and sets the bar to 0 / 0.5 / 1
+	[Fact] // Under ACCELERO a tilt beyond ±0.2 turns the body in the air once started and sets the bar to 0 / 0.5 / 1
 	public void Accelerometer_tilts_in_the_air_and_sets_the_bar()
 	{
 		Database.control = CONTROL.ACCELERO;
@@ -86,7 +86,7 @@ public class RideTests : EngineTest
 		}
 	}
 
-	[Fact] // Job 3: a back and a front flip pay 50 each, a 4.5 s jump pays its airtime on landing, achievements and voices follow
+	[Fact] // A back and a front flip pay 50 each, a 4.5 s jump pays its airtime on landing, achievements and voices follow
 	public void Flips_and_airtime_pay_on_landing()
 	{
 		GooglePlayConnection.Instance.Connect();
@@ -101,7 +101,7 @@ public class RideTests : EngineTest
 		Assert.Equal((1, 1), (r.gui.yeahFX.playCount, r.gui.crowdFX.playCount));
 	}
 
-	[Fact] // Job 3: airtime counts only after a first ground contact and past 1 s, by tiers; the text hides after landing; achievements need a login
+	[Fact] // Airtime counts only after a first ground contact and past 1 s, by tiers; the text hides after landing; achievements need a login
 	public void Airtime_rules_and_achievement_conditions()
 	{
 		Ride();
@@ -124,7 +124,7 @@ public class RideTests : EngineTest
 		Assert.Empty(GooglePlayManager.Instance.Achievements);
 	}
 
-	[Fact] // Job 3: tipping back slowly says uh-oh, speeding laughs, each once until re-armed; the girl rider has her own lines
+	[Fact] // Tipping back slowly says uh-oh, speeding laughs, each once until re-armed; the girl rider has her own lines
 	public void Voice_lines_by_rider()
 	{
 		foreach (var (car, s) in new[] { (0, ""), (28, "Girl") })
@@ -142,7 +142,7 @@ public class RideTests : EngineTest
 		Assert.Equal(0, Fx("uhoh").playCount + Fx("laugh").playCount + Fx("yeah").playCount);
 	}
 
-	[Fact] // Job 4: a rider part hitting the ground crashes: rider thrown, camera on the rider bone, ragdoll on, dead sound
+	[Fact] // A rider part hitting the ground crashes: rider thrown, camera on the rider bone, ragdoll on, dead sound
 	public void Rider_hitting_the_ground_crashes()
 	{
 		Ride();
@@ -157,7 +157,7 @@ public class RideTests : EngineTest
 		Assert.True(r.head == null);
 	}
 
-	[Fact] // Job 4: pickups, the finish line and own layers never kill, nor anything once dead; any other layer does
+	[Fact] // Pickups, the finish line and own layers never kill, nor anything once dead; any other layer does
 	public void Only_foreign_objects_kill()
 	{
 		Ride(m => m.carIdx = 28);
@@ -172,7 +172,7 @@ public class RideTests : EngineTest
 		Assert.True(r.gui.deadGirlFX.isPlaying && !r.gui.deadFX.isPlaying);
 	}
 
-	[Fact] // Job 4: water drowns: splash at the surface under the rider, its particles played, camera stops following
+	[Fact] // Water drowns: splash at the surface under the rider, its particles played, camera stops following
 	public void Water_drowns_with_a_splash_at_the_surface()
 	{
 		foreach (string water in new[] { "waterTop", "waterMiddle" })
@@ -194,7 +194,7 @@ public class RideTests : EngineTest
 		for (int i = 0; i < seconds / 0.02f; i++) { r.ground.gameObject.SendMessage("OnTriggerStay", floor); Frames(1); }
 	}
 
-	[Fact] // Job 5: untagged contact puts a wheel on ground, leaving lifts it; 3 s on ground starts the stuck count, leaving cancels it in the race level
+	[Fact] // Untagged contact puts a wheel on ground, leaving lifts it; 3 s on ground starts the stuck count, leaving cancels it in the race level
 	public void Ground_contact_and_stuck_count_in_the_race()
 	{
 		Application.LoadLevel("Race"); Frames(1);
@@ -213,7 +213,7 @@ public class RideTests : EngineTest
 		Assert.False(r.game.isDead);
 	}
 
-	[Fact] // Job 5: riding on along the ground is never stuck; standing still it is, below the race levels leaving
+	[Fact] // Riding on along the ground is never stuck; standing still it is, below the race levels leaving
 	// does not cancel, and the stuck time ends the run in place (no ragdoll)
 	public void Stuck_count_ends_the_run_before_the_race_levels()
 	{
@@ -230,7 +230,7 @@ public class RideTests : EngineTest
 		Assert.All(r.ragdoll.colliders, c => Assert.False(c.enabled));
 	}
 
-	[Fact] // Job 5: terrain detection: every wheel must be over a "Terrain" collider within reach
+	[Fact] // Terrain detection: every wheel must be over a "Terrain" collider within reach
 	public void Terrain_detection_under_wheels()
 	{
 		var car = Go("car", null, false);

@@ -9,7 +9,7 @@ public class ServicesTests : ServiceTest
 	static GPAchievement Ach(string id, string name, int steps, int total) =>
 		new GPAchievement { Id = id, Name = name, CurrentSteps = steps, TotalSteps = total };
 
-	// Job 15: on connect the achievement sync pushes only the shortfall and unlocks the tuner past
+	// On connect the achievement sync pushes only the shortfall and unlocks the tuner past
 	// locked vehicles; scores reach their board.
 	[Fact]
 	public void GooglePlay_ConnectSyncsAchievementsAndSubmitsScores()
@@ -30,7 +30,7 @@ public class ServicesTests : ServiceTest
 		Assert.Equal(300, gp.BestScores["leaderboard_stinky_sewer"]);
 	}
 
-	// Job 15: a failed sign-in drops scores, only a cancel is remembered, a later success sends them again.
+	// A failed sign-in drops scores, only a cancel is remembered, a later success sends them again.
 	[Fact]
 	public void GooglePlay_FailedSignInDropsScoresAndCancelIsRemembered()
 	{
@@ -54,7 +54,7 @@ public class ServicesTests : ServiceTest
 		Assert.Single(GooglePlayManager.Instance.BestScores);
 	}
 
-	// Job 15: the prepared data is saved as a new snapshot; loading it restores the data and opens the Garage.
+	// The prepared data is saved as a new snapshot; loading it restores the data and opens the Garage.
 	[Fact]
 	public void GooglePlay_SavesAndLoadsSnapshot()
 	{
@@ -76,7 +76,7 @@ public class ServicesTests : ServiceTest
 		Assert.Equal("Garage", Application.loadedLevelName);
 	}
 
-	// Job 15: a conflict resolves to the newer snapshot, to the current one on equal times.
+	// A conflict resolves to the newer snapshot, to the current one on equal times.
 	[Fact]
 	public void GooglePlay_ConflictKeepsNewerOrCurrent()
 	{
@@ -97,7 +97,7 @@ public class ServicesTests : ServiceTest
 		Assert.Equal(10, PlayerData.coins);
 	}
 
-	// Job 16: the rewarded video loaded in a splash; in the Garage: banner, interstitial, video interstitial
+	// The rewarded video loaded in a splash; in the Garage: banner, interstitial, video interstitial
 	// (reloaded when closed), then, with none loaded, its fallback to the rewarded video paying once.
 	[Fact]
 	public void Ads_GarageFlowPaysRewardedVideoAndRemovalStopsAds()
@@ -125,7 +125,7 @@ public class ServicesTests : ServiceTest
 		Assert.True(ads.bannerView.IsDestroyed && Count("shown: YOUR_INTERSTITIAL") == 1);
 	}
 
-	// Job 16: in a race the rewarded video pays the run's coins once more.
+	// In a race the rewarded video pays the run's coins once more.
 	[Fact]
 	public void Ads_RaceRewardPaysRunCoins()
 	{
@@ -137,7 +137,7 @@ public class ServicesTests : ServiceTest
 		Assert.Equal(150, PlayerData.coins);
 	}
 
-	// Job 17: init loads the products, a buy fails unpaid, a restore unlocks the registered car but pays no coin pack.
+	// Init loads the products, a buy fails unpaid, a restore unlocks the registered car but pays no coin pack.
 	[Fact]
 	public void IOSStore_BuyFailsUnpaidAndRestoreUnlocksCar()
 	{
@@ -172,7 +172,7 @@ public class ServicesTests : ServiceTest
 		return gift;
 	}
 
-	// Job 18: no gift on the first visit nor 2 h later; 3 h later a gift box that pays 400 coins once.
+	// No gift on the first visit nor 2 h later; 3 h later a gift box that pays 400 coins once.
 	[Fact]
 	public void Gift_EveryThreeHoursPaysOnce()
 	{
@@ -189,7 +189,7 @@ public class ServicesTests : ServiceTest
 		Assert.True(PlayerPrefs.GetInt("Cash") == 400 && PlayerPrefs.GetInt("GiftAvailable") == 0);
 	}
 
-	// Job 19: watch ads, the replay interstitial on play counts 2 and 4 only, reload outside multiplayer, rate us.
+	// Watch ads, the replay interstitial on play counts 2 and 4 only, reload outside multiplayer, rate us.
 	[Fact]
 	public void MenuButtons_WatchAdsReplayCadenceAndRateUs()
 	{
@@ -216,7 +216,7 @@ public class ServicesTests : ServiceTest
 		Assert.True(gui == null && Application.loadedLevelName == "Race");
 	}
 
-	// Job 22: a test build shows the time-out after 600 s of real time, across a level load; a release build hides it.
+	// A test build shows the time-out after 600 s of real time, across a level load; a release build hides it.
 	[Fact]
 	public void TimeOut_ShowsAfterTenMinutes()
 	{
@@ -242,7 +242,7 @@ public class ServicesTests : ServiceTest
 		finally { EngineHost.frameTime = frame; Database.isTestBuild = true; }
 	}
 
-	// Jobs 23, 24, 27: play-session calls reach the Android side, log wrappers keep their level (a release
+	// Play-session calls reach the Android side, log wrappers keep their level (a release
 	// build drops them), the iOS interstitial call logs.
 	[Fact]
 	public void AndroidBridgeLogWrappersAndIOSInterstitial()
